@@ -1,0 +1,20 @@
+namespace MyDemoFunctionBlockVB.My {
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    internal class MyApplication : Microsoft.VisualBasic.ApplicationServices.ApplicationBase {
+        
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public MyApplication() {
+        }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    internal class MyComputer : Microsoft.VisualBasic.Devices.Computer {
+        
+        [System.Diagnostics.DebuggerHiddenAttribute()]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        public MyComputer() {
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+
+using Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDefinitions;
+using Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTools;
+using System.ComponentModel;
+using System.Drawing;
+
+
+namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunctionBlocks {
+    #region AndBinaryFunctionBlock
+
+    /// <summary>
+    /// Logical AND across any number of binary inputs. An empty array gives true.
+    /// </summary>
+    [Category("Binary"), FunctionBlock(Name = "And (Binary)")]
+    public class AndBinaryFunctionBlock : IFunctionBlock {
+
+        [InputPin(InputType.Array, TagUsage.Bit, ReturnType = ScadaType.Binary)]
+        public InputValue[] Operand;
+
+
+        [OutputPin(ScadaType.Binary)]
+        public OutputValue Result;
+
+
+
+        public void Execute() {
+            // The array itself must be set. Null elements inside it are not checked before
+            // item.Value is read.
+            if (Operand == null)
+                throw new ArgumentException("No Input set", "Operand");
+
+
+            // if anything is null, generate invalid output
+            foreach (InputValue item in Operand) {
+                // Any null value leaves Result unset, which yields an invalid output.
+                if (item.Value == null)
+                    return;
+            }
+
+            bool temp = true;
+            for (int i = 0; i < Operand.Length; i++) {
+                // Every operand must carry the Valid bit; any other state throws instead of being
+                // ignored.
+                if ((Operand[i].TagState & (int)TagState.Valid) != (int)TagState.Valid) {
+                    throw new ArgumentException("Tag State Invalid", "Operand");
+                }
+                temp = temp & Convert.ToBoolean(Operand[i].Value);
+            }
+
+            Result = new OutputValue(temp);
+        }
+
+
+        public Icon Icon {
+            get { return Resources.And; }
+        }
+
+    }
+
+    #endregion
+
+
+}

@@ -1,0 +1,78 @@
+using System;
+using Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDefinitions;
+
+namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunctionBlocks
+{
+    /// <summary>
+    /// Shifts a 32-bit pattern right by the bit count on Operand, filling with zeros.
+    /// </summary>
+    [System.ComponentModel.Category("Bitwise")]
+    [FunctionBlock(Name = "Shift Right")]
+    public class ShiftRightFunctionBlock : IFunctionBlock
+    {
+        [InputPin(InputType.Obligatory, TagUsage.BitPattern)]
+        public InputValue Input;
+
+        [InputPin(InputType.Obligatory, TagUsage.Bit)]
+        public InputValue Operand;
+
+        [OutputPin(ScadaType.BitwiseUInt32)]
+        public OutputValue Output;
+
+        public void Execute()
+        {
+            // A connected pin without a value skips the run; these checks must come before the
+            // null-pin errors below.
+            if (Input != null && Input.Value == null)
+                return;
+
+            if (Operand != null && Operand.Value == null)
+                return;
+
+            if (Input == null)
+                throw new ArgumentException("The Input Pin must be connected!", "Input");
+            if ((Input.TagState & InputValue.State.Current) != InputValue.State.Current)
+                throw new ArgumentException("Invalid TagState", "Input");
+
+            if (Operand == null)
+                throw new ArgumentException("The Bit Pin must be connected!", "Operand");
+            if ((Operand.TagState & InputValue.State.Current) != InputValue.State.Current)
+                throw new ArgumentException("Invalid TagState", "Operand");
+
+            UInt32 inputValue = GetUInt32(Input.Value);
+            Int16 operandValue = Convert.ToInt16(Operand.Value);
+
+            // The shift is logical because the value is unsigned; the count is masked to five
+            // bits, so 32 leaves the value unchanged.
+            UInt32 buffer = inputValue >> operandValue;
+            Output = new OutputValue(buffer);
+        }
+
+        /// <summary>
+        /// Maps negatives that fit in 32 bits to their two's complement pattern, e.g. -2 gives
+        /// 0xFFFFFFFE; positives above 32 bits lose their high bits.
+        /// </summary>
+        private UInt32 GetUInt32(object value)
+        {
+            Int64 tmp = Convert.ToInt64(value);
+            if (tmp >= 0)
+            {
+                return (UInt32)tmp;
+            }
+            else
+            {
+                Int32 tmp2 = (Int32)tmp;
+                return (UInt32)tmp2;
+            }
+        }
+
+        #region IFunctionBlockIcon Members
+
+        public System.Drawing.Icon Icon
+        {
+            get { return Resources.ShiftRight; }
+        }
+
+        #endregion
+    }
+}
