@@ -7,10 +7,10 @@ namespace MyDemoFunctionBlockVB
     [FunctionBlock(Name="SampleRoundVB")]
     public class MyDemoFunctionBlocks : IFunctionBlock
     {
-        [InputPin(InputType.Optional, TagUsage.Static)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Value;
 
-        [InputPin(InputType.Optional, TagUsage.Static)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Digits;
 
         [OutputPin(ScadaType.Double)]
