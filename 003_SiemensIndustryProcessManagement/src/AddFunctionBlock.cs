@@ -8,9 +8,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
   [Category("Arithmetical")]
   public class AddFunctionBlock : IFunctionBlock
   {
-    [InputPin(InputType.Request, TagUsage.TagDataReferenceList)]
+    [InputPin(InputType.TagMulti, TagUsage.Number)]
     public InputValue[] Summand;
-    [OutputPin(ScadaType.Both)]
+    [OutputPin(ScadaType.Double)]
     public OutputValue Result;
 
     public void Execute()
@@ -30,7 +30,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
       foreach (InputValue value in Summand)
       {
         // Every tag needs the Valid flag. One invalid tag fails the whole sum.
-        if ((value.TagState & TagState.Valid) != TagState.Valid)
+        if ((value.TagState & TagState.Ok) != TagState.Ok)
         {
           throw new ArgumentException("Tag State Invalid", "Summand");
         }

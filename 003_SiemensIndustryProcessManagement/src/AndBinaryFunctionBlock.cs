@@ -15,11 +15,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Binary"), FunctionBlock(Name = "And (Binary)")]
     public class AndBinaryFunctionBlock : IFunctionBlock {
 
-        [InputPin(InputType.Array, TagUsage.Bit, ReturnType = ScadaType.Binary)]
+        [InputPin(InputType.TagMulti, TagUsage.Bit, ReturnType = ScadaType.Bit)]
         public InputValue[] Operand;
 
 
-        [OutputPin(ScadaType.Binary)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Result;
 
 
@@ -42,7 +42,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             for (int i = 0; i < Operand.Length; i++) {
                 // Every operand must carry the Valid bit; any other state throws instead of being
                 // ignored.
-                if ((Operand[i].TagState & (int)TagState.Valid) != (int)TagState.Valid) {
+                if ((Operand[i].TagState & TagState.Ok) != TagState.Ok) {
                     throw new ArgumentException("Tag State Invalid", "Operand");
                 }
                 temp = temp & Convert.ToBoolean(Operand[i].Value);

@@ -18,11 +18,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Bitwise"), FunctionBlock(Name = "And (Bitwise)")]
     public class AndFunctionBlock : IFunctionBlock {
 
-        [InputPin(InputType.Array, TagUsage.Bitmask,ReturnType = ScadaType.ULong)]
+        [InputPin(InputType.TagMulti, TagUsage.Bitmask,ReturnType = ScadaType.DWord)]
         public InputValue[] Operand;
 
 
-        [OutputPin(ScadaType.ULong)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue Result;
 
         public void Execute() {
@@ -40,7 +40,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // gives 0xFFFFFFFF.
             UInt32 temp = 0xFFFFFFFF;
             for (int i = 0; i < Operand.Length; i++) {
-                if ((Operand[i].TagState & (int)TagState.Valid) != (int)TagState.Valid) {
+                if ((Operand[i].TagState & TagState.Ok) != TagState.Ok) {
                     throw new ArgumentException("Tag State Invalid", "Operand");
                 }
                 // The value is read as Int64 and cast to UInt32, which keeps the low 32 bits. For

@@ -20,10 +20,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     public class BypassBitFunctionBlock : IFunctionBlock {
 
 
-        [InputPin(InputType.Value, TagUsage.Bit)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Input;
 
-        [OutputPin(ScadaType.Binary)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Output;
 
 
@@ -43,7 +43,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
 
             // A value without the Valid state bit throws instead of being passed on.
-            if ((Input.TagState & (int)TagState.Valid) != (int)TagState.Valid) {
+            if ((Input.TagState & TagState.Ok) != TagState.Ok) {
                 throw new ArgumentException("Tag State Invalid", "Input");
 
             }
@@ -76,10 +76,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     public class BypassBitmaskFunctionBlock : IFunctionBlock {
 
 
-        [InputPin(InputType.Value, TagUsage.Bitmask)]
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask)]
         public InputValue Input;
 
-        [OutputPin(ScadaType.ULong)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue Output;
 
 
@@ -97,7 +97,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 return;
 
 
-            if ((Input.TagState & (int)TagState.Valid) != (int)TagState.Valid) {
+            if ((Input.TagState & TagState.Ok) != TagState.Ok) {
                 throw new ArgumentException("Tag State Invalid", "Input");
 
             }

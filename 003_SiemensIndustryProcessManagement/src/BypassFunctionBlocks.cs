@@ -17,7 +17,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Bypass Number")]
     public class BypassNumberFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Simple, TagUsage.ExceptionOnBypass)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Input;
 
         [OutputPin(ScadaType.Double)]
@@ -40,7 +40,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             // All valid bits must be set; any missing one raises an error instead of yielding a
             // value.
-            if ((Input.TagState & TagState.AllBitsValid) != TagState.AllBitsValid)
+            if ((Input.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Tag State Invalid", "Input");
 
             Output = new OutputValue(
@@ -65,7 +65,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Bypass Queue")]
     public class BypassQueueFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Queue, TagUsage.ExceptionOnBypass)]
+        [InputPin(InputType.Queue, TagUsage.Number)]
         public InputQueue Input;
 
         [OutputPin(OutputType.Queue, ScadaType.Double)]
@@ -105,10 +105,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Bypass Text")]
     public class BypassTextFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Simple, TagUsage.StringOnBypass)]
+        [InputPin(InputType.TagSingle, TagUsage.Text)]
         public InputValue Input;
 
-        [OutputPin(ScadaType.String)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Output;
 
         public void Execute()
@@ -122,7 +122,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             if (Input.Value == null)
                 return;
 
-            if ((Input.TagState & TagState.AllBitsValid) != TagState.AllBitsValid)
+            if ((Input.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Tag State Invalid", "Input");
 
             Output = new OutputValue(

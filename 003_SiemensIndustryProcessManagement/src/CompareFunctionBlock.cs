@@ -12,19 +12,19 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Compare")]
     public class CompareFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Simple, TagUsage.Text)]
+        [InputPin(InputType.TagSingle, TagUsage.Text)]
         public InputValue Input1;
 
-        [InputPin(InputType.Simple, TagUsage.Text)]
+        [InputPin(InputType.TagSingle, TagUsage.Text)]
         public InputValue Input2;
 
-        [OutputPin(ScadaType.Boolean)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Greater;
 
-        [OutputPin(ScadaType.Boolean)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Equal;
 
-        [OutputPin(ScadaType.Boolean)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue GreaterOrEqual;
 
         public void Execute()
@@ -56,8 +56,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
            if (Input2 == null)
                 throw new ArgumentException("No Input2 set", "Input2");
 
-            if (((Input1.TagState & TagState.AllBitsValid) == TagState.AllBitsValid) &&
-                ((Input2.TagState & TagState.AllBitsValid) == TagState.AllBitsValid))
+            if (((Input1.TagState & TagState.Ok) == TagState.Ok) &&
+                ((Input2.TagState & TagState.Ok) == TagState.Ok))
             {
                 double number1 = System.Convert.ToDouble(Input1.Value);
                 double number2 = System.Convert.ToDouble(Input2.Value);

@@ -15,7 +15,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         [OutputPin(ScadaType.Double)]
         public OutputValue DoubleOutput;
 
-        [OutputPin(ScadaType.UnsignedInt)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue DWordOutput;
 
         public double _ConstantNumber;
@@ -73,7 +73,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Constant Text")]
     public class ConstantTextFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration
     {
-        [OutputPin(ScadaType.String)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Output;
 
         /// <summary>

@@ -15,10 +15,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     public class DivideFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration
     {
         #region Execution
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.Literal)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Dividend = null;
 
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.Literal)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Divisor = null;
 
         [OutputPin(ScadaType.Double)]
@@ -33,8 +33,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // The output is set to 0 before the validity checks, so a throw below leaves 0 rather
             // than the previous quotient.
             Quotient = new OutputValue(0);
-            if (Dividend != null && (Dividend.TagState & TagState.Valid) != TagState.Valid) throw new ArgumentException("Tag State Invalid", "Dividend");
-            if (Divisor != null && (Divisor.TagState & TagState.Valid) != TagState.Valid) throw new ArgumentException("Tag State Invalid", "Divisor");
+            if (Dividend != null && (Dividend.TagState & TagState.Ok) != TagState.Ok) throw new ArgumentException("Tag State Invalid", "Dividend");
+            if (Divisor != null && (Divisor.TagState & TagState.Ok) != TagState.Ok) throw new ArgumentException("Tag State Invalid", "Divisor");
 
             double dDividend = (Dividend != null) ? Convert.ToDouble(Dividend.Value) : 1;
             double dDivisor = (Divisor != null) ? Convert.ToDouble(Divisor.Value) : 1;

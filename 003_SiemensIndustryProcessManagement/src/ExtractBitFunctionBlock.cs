@@ -12,13 +12,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Extract Bit")]
     public class ExtractBitFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Simple, TagUsage.Numeric)]
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask)]
         public InputValue Input;
 
-        [InputPin(InputType.Simple, TagUsage.ExceptionOnBypass)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Bit;
 
-        [OutputPin(ScadaType.Boolean)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Output;
 
         public void Execute()
@@ -40,13 +40,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
              if (Input == null)
                 throw new ArgumentException("The Input Pin must be connected!", "Input");
 
-            if ((Input.TagState & TagState.AllBitsValid) != TagState.AllBitsValid) 
+            if ((Input.TagState & TagState.Ok) != TagState.Ok) 
                 throw new ArgumentException("Invalid TagState", "Input");
 
              if (Bit == null)
                 throw new ArgumentException("The Bit Pin must be connected!", "Bit");
 
-             if ((Bit.TagState & TagState.AllBitsValid) != TagState.AllBitsValid)
+             if ((Bit.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Invalid TagState", "Bit");
 
              // Non-integral input is rounded by Convert.ToInt64 before masking, so 4.6 becomes 5.

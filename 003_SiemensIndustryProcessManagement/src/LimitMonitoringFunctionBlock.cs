@@ -10,40 +10,40 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [System.ComponentModel.Category("Number")]
     public class LimitMonitoringFunctionBlock : IFunctionBlock
     {
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Value;
 
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitL;
 
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitLL;
 
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitH;
 
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitHH;
 
-        [OutputPin(ScadaType = ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue InLimit;
 
-        [OutputPin(ScadaType = ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue OffLimitL;
 
-        [OutputPin(ScadaType = ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue OffLimitLL;
 
-        [OutputPin(ScadaType = ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue OffLimitH;
 
-        [OutputPin(ScadaType = ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue OffLimitHH;
 
         /// <summary>
         /// Area is -2 for LL, -1 for L, 0 when within the limits, 1 for H and 2 for HH.
         /// </summary>
-        [OutputPin(ScadaType = ScadaType.Sint)]
+        [OutputPin(ScadaType.SByte)]
         public OutputValue Area;
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             if (Value == null)
                 throw new ArgumentException("No Input set", "Value");
-            if ((Value.TagState & TagState.S) != TagState.S)
+            if ((Value.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Tag State Invalid", "Value");
 
             double lValue = Convert.ToDouble(Value.Value);
@@ -91,7 +91,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             double? lLimitL = null;
             if (LimitL != null)
             {
-                if ((LimitL.TagState & TagState.S) != TagState.S)
+                if ((LimitL.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitL");
                 lLimitL = Convert.ToDouble(LimitL.Value);
             }
@@ -99,7 +99,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             double? lLimitH = null;
             if (LimitH != null)
             {
-                if ((LimitH.TagState & TagState.S) != TagState.S)
+                if ((LimitH.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitH");
                 lLimitH = Convert.ToDouble(LimitH.Value);
             }
@@ -107,7 +107,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             double? lLimitLL = null;
             if (LimitLL != null)
             {
-                if ((LimitLL.TagState & TagState.S) != TagState.S)
+                if ((LimitLL.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitLL");
                 lLimitLL = Convert.ToDouble(LimitLL.Value);
             }
@@ -115,7 +115,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             double? lLimitHH = null;
             if (LimitHH != null)
             {
-                if ((LimitHH.TagState & TagState.S) != TagState.S)
+                if ((LimitHH.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitHH");
                 lLimitHH = Convert.ToDouble(LimitHH.Value);
             }
@@ -168,7 +168,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         {
             get
             {
-                return Properties.Resources.LimitMonitoring;
+                return Resources.LimitMonitoring;
             }
         }
 

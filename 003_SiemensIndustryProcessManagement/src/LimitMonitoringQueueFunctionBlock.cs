@@ -27,34 +27,33 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             OffLimitH  = 0x20,
             OffLimitHH = 0x40,
             /// <summary>
-            /// Combined masks: LH is L|H (0x8|0x20) and LLHH is LL|HH (0x10|0x40), so setting them
-            /// alongside a single flag adds no new bits.
+            /// Combined masks: LH is L|H (0x8|0x20) and LLHH is LL|HH (0x10|0x40).
             /// </summary>
             OffLimitLH  = 0x28,
             OffLimitLLHH = 0x50,            
         }
 
-        [InputPin(InputType.Queue, TagUsage.Analog)]
+        [InputPin(InputType.Queue, TagUsage.Number)]
         public InputQueue Values;
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitL;
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitLL;
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitH;
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue LimitHH;
         
 
-        [OutputPin(OutputType.Queue,ScadaType.Bool)]
+        [OutputPin(OutputType.Queue,ScadaType.Bit)]
         public OutputQueue InLimit;
-        [OutputPin(OutputType.Queue,ScadaType.Bool)]
+        [OutputPin(OutputType.Queue,ScadaType.Bit)]
         public OutputQueue OffLimitL;
-        [OutputPin(OutputType.Queue,ScadaType.Bool)]
+        [OutputPin(OutputType.Queue,ScadaType.Bit)]
         public OutputQueue OffLimitLL;
-        [OutputPin(OutputType.Queue,ScadaType.Bool)]
+        [OutputPin(OutputType.Queue,ScadaType.Bit)]
         public OutputQueue OffLimitH;
-        [OutputPin(OutputType.Queue,ScadaType.Bool)]
+        [OutputPin(OutputType.Queue,ScadaType.Bit)]
         public OutputQueue OffLimitHH;
         [OutputPin(OutputType.Queue, ScadaType.SByte )]
         public OutputQueue Area;
@@ -91,7 +90,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // exception rather than evaluating against a doubtful limit.
             if( LimitL != null)
             {
-                if ((LimitL.TagState & TagState.Valid) != TagState.Valid)
+                if ((LimitL.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitL");
 
                 lLimit = Convert.ToDouble(LimitL.Value);
@@ -100,7 +99,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             Double? hLimit = null;
             if (LimitH != null)
             {
-                if ((LimitH.TagState & TagState.Valid) != TagState.Valid)
+                if ((LimitH.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitH");
 
                 hLimit = Convert.ToDouble(LimitH.Value);
@@ -109,7 +108,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             Double? llLimit = null;
             if (LimitLL != null)
             {
-                if ((LimitLL.TagState & TagState.Valid) != TagState.Valid)
+                if ((LimitLL.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitLL");
 
                 llLimit = Convert.ToDouble(LimitLL.Value);
@@ -119,7 +118,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             Double? hhLimit = null;
             if (LimitHH != null)
             {
-                if( (LimitHH.TagState & TagState.Valid ) != TagState.Valid)
+                if( (LimitHH.TagState & TagState.Ok ) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "LimitHH");
 
                 hhLimit = Convert.ToDouble(LimitHH.Value);
@@ -144,7 +143,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 // Limits are inclusive: a value equal to a limit counts as off-limit.
                 if (lLimit.HasValue && value <= lLimit.Value ) // Offlimit Low
                 {                    
-                    state |= OffLimitStateValues.OffLimitL | OffLimitStateValues.OffLimitLH;
+                    state |= OffLimitStateValues.OffLimitL;
                     area = -1;
                 }
                 
@@ -152,7 +151,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 // e.g. with L=10 and LL=5, value 3 sets both L and LL flags and leaves area at -2.
                 if (llLimit.HasValue && value <= llLimit.Value ) // Offlimit LowLow
                 {
-                    state |= OffLimitStateValues.OffLimitLL | OffLimitStateValues.OffLimitLLHH;
+                    state |= OffLimitStateValues.OffLimitLL;
                     area = -2;
                 }
 
@@ -160,13 +159,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 // run last, so area then ends positive.
                 if (hLimit.HasValue && value >= hLimit.Value)   // Offlimit High
                 {
-                    state |= OffLimitStateValues.OffLimitH | OffLimitStateValues.OffLimitLH;
+                    state |= OffLimitStateValues.OffLimitH;
                     area = 1;
                 }
                     
                 if (hhLimit.HasValue && value >= hhLimit.Value ) // Offlimit HighHigh
                 {
-                    state |= OffLimitStateValues.OffLimitHH | OffLimitStateValues.OffLimitLLHH;
+                    state |= OffLimitStateValues.OffLimitHH;
                     area = 2;
                 }
 

@@ -13,7 +13,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         /// Takes any number of factor pins and outputs their product; with no pins the product is
         /// 1.
         /// </summary>
-        [InputPin(InputType.MultiplePins, TagUsage.TagName | TagUsage.Literal)]
+        [InputPin(InputType.TagMulti, TagUsage.Number)]
         public InputValue[] Factor = null;
 
         [OutputPin(ScadaType.Double)]
@@ -34,7 +34,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 {
                     // One invalid factor aborts the whole product with an exception; the output
                     // then stays 0.
-                    if ((Input.TagState & TagState.Valid) != TagState.Valid) throw new ArgumentException("Tag State Invalid", "Factor");
+                    if ((Input.TagState & TagState.Ok) != TagState.Ok) throw new ArgumentException("Tag State Invalid", "Factor");
                     Product *= Convert.ToDouble(Input.Value);
                 }
                 Result = new OutputValue(Product);

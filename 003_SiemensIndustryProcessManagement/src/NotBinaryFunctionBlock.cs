@@ -12,7 +12,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Binary")]
     public class NotBinaryFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.ConstantValue)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Operand = null;
 
         [OutputPin(ScadaType.Bit)]
@@ -24,7 +24,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             if (Operand != null && Operand.Value == null) return;
             // Unlike the arithmetic blocks, this pin is mandatory; an unconnected operand throws.
             if (Operand == null) throw new ArgumentException("No Input set", "Operand");
-            if ((Operand.TagState & TagState.Valid) != TagState.Valid) throw new ArgumentException("Tag State Invalid", "Operand");
+            if ((Operand.TagState & TagState.Ok) != TagState.Ok) throw new ArgumentException("Tag State Invalid", "Operand");
 
             // Convert.ToBoolean treats any nonzero number as true, so an operand of 5 yields
             // false.

@@ -12,7 +12,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Bitwise")]
     public class NotFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.IntegerValue)]
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask)]
         public InputValue Operand = null;
 
         [OutputPin(ScadaType.DWord)]
@@ -23,7 +23,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // Im Betrieb, aber noch nicht ausgeführt (das kann z.B. nach einem Neustart des Servers sein) -> Dann Funktionsbausteine noch nicht ausführen
             if (Operand != null && Operand.Value == null) return;
             if (Operand == null) throw new ArgumentException("No Input set", "Operand");
-            if ((Operand.TagState & TagState.Valid) != TagState.Valid) throw new ArgumentException("Tag State Invalid", "Operand");
+            if ((Operand.TagState & TagState.Ok) != TagState.Ok) throw new ArgumentException("Tag State Invalid", "Operand");
 
             // Only the low 32 bits are kept after the 64-bit conversion, and Convert.ToUInt64
             // throws on negative or fractional-overflow input.

@@ -10,10 +10,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [System.ComponentModel.Category("Binary")]
     public class OrBinaryFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Multiple, TagUsage.Other)]
+        [InputPin(InputType.TagMulti, TagUsage.Bit)]
         public InputValue[] Operand;
 
-        [OutputPin(ScadaType.Bool)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Result;
 
         public void Execute()
@@ -36,7 +36,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             {
                 // All values are checked before any state test, so a missing value returns quietly
                 // even if another operand's state is invalid.
-                if ((operand.TagState & InputValue.State.Current) != InputValue.State.Current)
+                if ((operand.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "Operand");
 
                 // With an empty array the result stays false.

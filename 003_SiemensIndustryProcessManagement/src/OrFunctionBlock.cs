@@ -10,10 +10,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Or (Bitwise)")]
     public class OrFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Multiple, TagUsage.BitPattern)]
+        [InputPin(InputType.TagMulti, TagUsage.Bitmask)]
         public InputValue[] Operand;
 
-        [OutputPin(ScadaType.BitwiseUInt32)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue Result;
 
         public void Execute()
@@ -33,7 +33,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             UInt32 result = 0;
             foreach (InputValue operand in Operand)
             {
-                if ((operand.TagState & InputValue.State.Current) != InputValue.State.Current)
+                if ((operand.TagState & TagState.Ok) != TagState.Ok)
                     throw new ArgumentException("Tag State Invalid", "Operand");
 
                 // The value is read as 64 bits and truncated to the low 32, e.g. 0x1_0000_0001

@@ -13,9 +13,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     Category("Arithmetical")]
     public class PowFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue X;
-        [InputPin(InputType.Value, TagUsage.Analog)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Y;
         [OutputPin(ScadaType.Double)]
         public OutputValue Power;
@@ -36,10 +36,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             if (X != null && X.Value == null) return;
             if (Y != null && Y.Value == null) return;
 
-            if ((X.TagState & TagState.Valid) != TagState.Valid)
+            if ((X.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Tag State Invalid", "X");
 
-            if ((Y.TagState & TagState.Valid) != TagState.Valid)
+            if ((Y.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Tag State Invalid", "Y");
 
             Double x = Convert.ToDouble(X.Value);

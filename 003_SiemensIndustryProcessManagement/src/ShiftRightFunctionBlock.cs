@@ -10,13 +10,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [FunctionBlock(Name = "Shift Right")]
     public class ShiftRightFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Obligatory, TagUsage.BitPattern)]
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask)]
         public InputValue Input;
 
-        [InputPin(InputType.Obligatory, TagUsage.Bit)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Operand;
 
-        [OutputPin(ScadaType.BitwiseUInt32)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue Output;
 
         public void Execute()
@@ -31,12 +31,12 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             if (Input == null)
                 throw new ArgumentException("The Input Pin must be connected!", "Input");
-            if ((Input.TagState & InputValue.State.Current) != InputValue.State.Current)
+            if ((Input.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Invalid TagState", "Input");
 
             if (Operand == null)
                 throw new ArgumentException("The Bit Pin must be connected!", "Operand");
-            if ((Operand.TagState & InputValue.State.Current) != InputValue.State.Current)
+            if ((Operand.TagState & TagState.Ok) != TagState.Ok)
                 throw new ArgumentException("Invalid TagState", "Operand");
 
             UInt32 inputValue = GetUInt32(Input.Value);

@@ -10,13 +10,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Arithmetical")]
     public class SubtractFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.PM, TagUsage.Value)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Minuend;
 
-        [InputPin(InputType.PM, TagUsage.Value)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Subtrahend;
 
-        [OutputPin(ScadaType.VARIANT)]
+        [OutputPin(ScadaType.Double)]
         public OutputValue Difference;
 
         public void Execute()
@@ -37,11 +37,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             Difference = new OutputValue(0);
 
             // Every bit of AllowValue must be set; a partial match is rejected.
-            if (Minuend != null && (Minuend.TagState & PmQualityFlags.AllowValue) != PmQualityFlags.AllowValue)
+            if (Minuend != null && (Minuend.TagState & TagState.Ok) != TagState.Ok)
             {
                 throw new ArgumentException("Tag State Invalid", "Minuend");
             }
-            if (Subtrahend != null && (Subtrahend.TagState & PmQualityFlags.AllowValue) != PmQualityFlags.AllowValue)
+            if (Subtrahend != null && (Subtrahend.TagState & TagState.Ok) != TagState.Ok)
             {
                 throw new ArgumentException("Tag State Invalid", "Subtrahend");
             }

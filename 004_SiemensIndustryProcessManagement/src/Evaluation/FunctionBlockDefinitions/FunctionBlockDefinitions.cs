@@ -21,6 +21,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDe
         public InputType InputType;
         public TagUsage TagUsage;
         public int MultiMaxSize = -1;
+        public ScadaType ReturnType;
 
         public InputPinAttribute(InputType inputType) : this(inputType, FunctionBlockDefinitions.TagUsage.None)
         {
