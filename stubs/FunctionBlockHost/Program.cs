@@ -1,6 +1,7 @@
 // Stand-in for the evaluation host program (not part of this project): `list` prints the blocks it finds,
 // a scenario file runs blocks line by line.
 using System;
+using System.IO;
 
 namespace FunctionBlockHost
 {
@@ -9,7 +10,17 @@ namespace FunctionBlockHost
         [STAThread]
         public static int Main(string[] args)
         {
-            return 0;
+            if (args.Length != 1)
+            {
+                Console.Error.WriteLine("usage: FunctionBlockHost.exe list | <scenario file>");
+                return 2;
+            }
+            if (args[0] == "list")
+            {
+                foreach (string line in BlockCatalog.List()) Console.WriteLine(line);
+                return 0;
+            }
+            return new ScenarioRunner(Console.WriteLine).Execute(File.ReadAllText(args[0]));
         }
     }
 }
