@@ -46,7 +46,7 @@ namespace FunctionBlockHost
                 if (_Blocks == null)
                 {
                     _Blocks = new List<Type>();
-                    string folder = Path.GetDirectoryName(typeof(BlockCatalog).Assembly.Location);
+                    string folder = Path.GetDirectoryName(new Uri(typeof(BlockCatalog).Assembly.CodeBase).LocalPath);
                     foreach (string file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f, StringComparer.Ordinal))
                     {
                         Type[] types;
