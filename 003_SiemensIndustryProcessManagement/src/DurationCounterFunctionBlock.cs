@@ -14,10 +14,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [System.ComponentModel.Category("Counter")]
     public class DurationCounterFunctionBlock : IFunctionBlock, IFunctionBlockRuntimeState, IFunctionBlockTrace
     {
-        [InputPin(InputType.Obligatory, TagUsage.Other)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Input;
 
-        [InputPin(InputType.Obligatory, TagUsage.Other)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Reset;
 
         [OutputPin(ScadaType.Double)]
@@ -123,7 +123,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 return;                      // Implies No connection
 
             // Reset Runtime State
-            if (Reset != null && (Reset.TagState & InputValue.State.Current) == InputValue.State.Current && Convert.ToBoolean(Reset.Value))
+            if (Reset != null && (Reset.TagState & TagState.Ok) == TagState.Ok && Convert.ToBoolean(Reset.Value))
             {
                 // Reset happens before the Input sample below, so the current sample starts the
                 // new count from its own time stamp.
@@ -133,7 +133,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             // The interval is credited to the previous value: time since the last sample counts
             // only if Input was true then.
-            if (Input != null && (Input.TagState & InputValue.State.Current) == InputValue.State.Current)
+            if (Input != null && (Input.TagState & TagState.Ok) == TagState.Ok)
             {
                 bool newValue = Convert.ToBoolean(Input.Value);
 

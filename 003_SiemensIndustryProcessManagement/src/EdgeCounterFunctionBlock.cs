@@ -17,10 +17,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Counter")]
     public class EdgeCounterFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration, IFunctionBlockRuntimeState, IFunctionBlockTrace
     {
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.ConstantValue)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Input = null;
 
-        [InputPin(InputType.Default, TagUsage.TagName | TagUsage.ConstantValue)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Reset = null;
 
         [OutputPin(ScadaType.DWord)]
@@ -36,7 +36,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             if (Input != null && Input.Value == null) return;
             // Reset is checked before the input, so a cycle with Reset true and a rising edge
             // clears the counter and then counts that edge, giving 1 rather than 0.
-            if (Reset != null && (Reset.TagState & TagState.Valid) == TagState.Valid && Convert.ToBoolean(Reset.Value))
+            if (Reset != null && (Reset.TagState & TagState.Ok) == TagState.Ok && Convert.ToBoolean(Reset.Value))
             {
                 _Tracer.WriteLine("Resetting counter");
                 // A fresh state also clears LastValue to false, so with Rising an input that is
@@ -45,7 +45,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             }
             // An input with an invalid tag state leaves LastValue untouched, so the edge is judged
             // against the last valid value once the tag becomes valid again.
-            if (Input != null && (Input.TagState & TagState.Valid) == TagState.Valid)
+            if (Input != null && (Input.TagState & TagState.Ok) == TagState.Ok)
             {
                 bool xNewValue = Convert.ToBoolean(Input.Value);
                 switch (_Configuration.Edge)

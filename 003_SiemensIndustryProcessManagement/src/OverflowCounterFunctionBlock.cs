@@ -15,13 +15,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [System.ComponentModel.Category("Counter")]
     public class OverflowCounterFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration, IFunctionBlockRuntimeState, IFunctionBlockTrace
     {
-        [InputPin(TagUsage = TagUsage.Read)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Input;
 
-        [InputPin(TagUsage = TagUsage.Write)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Reset;
 
-        [OutputPin(ScadaType = ScadaType.Dint)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Result;
 
         private IFunctionBlockTracer _Tracer;
@@ -42,10 +42,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                     if (lVersion != "Version=1")
                         throw new FormatException("The Configuration's version is not supported");
                     lVersion = lReader.ReadLine();
-                    // Int16.Parse limits OverflowValue to -32768..32767 on load, even though the
-                    // field is an int. A larger value that is serialized cannot be read back and
-                    // throws OverflowException.
-                    OverflowValue = Int16.Parse(lVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    OverflowValue = Int32.Parse(lVersion, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -130,12 +127,12 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             // Reset is applied before the Input is counted, so a reading that arrives in the same
             // cycle is added to a fresh state whose LastValue is 0.
-            if ((Reset != null) && ((Reset.TagState & TagState.S) == TagState.S) && Convert.ToBoolean(Reset.Value))
+            if ((Reset != null) && ((Reset.TagState & TagState.Ok) == TagState.Ok) && Convert.ToBoolean(Reset.Value))
             {
                 _Tracer.WriteLine("Resetting counter");
                 this._RuntimeState = new RuntimeStateData();
             }
-            if ((Input != null) && ((Input.TagState & TagState.S) == TagState.S))
+            if ((Input != null) && ((Input.TagState & TagState.Ok) == TagState.Ok))
             {
                 int lInputValue = Convert.ToInt32(Input.Value);
                 // Readings above OverflowValue or below 0 are skipped and leave LastValue
@@ -183,7 +180,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         {
             get
             {
-                return Properties.Resources.OverflowCounter;
+                return Resources.OverflowCounter;
             }
         }
 
