@@ -23,12 +23,12 @@ namespace SampleFunctionBlocks
         // Only   input pins of one specific type can be connected at the same time
         // When a Tag Input is configured to only accept one TagUsage (ignored when input type is counter), PMServer will not allow connections to other pins.
 
-        [InputPin(InputType.Tag, TagUsage.Value)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue Input;
 
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(ScadaType.IEC_UDINT)]
+        [OutputPin(ScadaType.DWord)]
         public OutputValue Result;
 
         // Function that are called on execution are determined by Name approach ( Configure, Notify, Initialize, Activate, Deactivate, Execute, ShowConfiguration

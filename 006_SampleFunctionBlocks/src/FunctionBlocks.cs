@@ -11,11 +11,11 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Round")]
     public class RoundFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Value, TagUsage.Element)]
+        [InputPin(InputType.TagSingle, TagUsage.None)]
         public InputValue Value;
-        [InputPin(InputType.Value, TagUsage.Element)]
+        [InputPin(InputType.TagSingle, TagUsage.None)]
         public InputValue Digits;
-        [OutputPin(ScadaType.FloatingPoint)]
+        [OutputPin(ScadaType.Double)]
         public OutputValue Result;
 
         public void Execute()
@@ -49,10 +49,10 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Min")]
     public class MinFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Array, TagUsage.Element)]
+        [InputPin(InputType.TagMulti, TagUsage.None)]
         public InputValue[] Input;
 
-        [OutputPin(ScadaType.FloatingPoint)]
+        [OutputPin(ScadaType.Double)]
         public OutputValue Result;
 
         public void Execute()
@@ -94,10 +94,10 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Integral")]
     public class IntegralFunctionBlock : IFunctionBlock
     {
-        [InputPin(InputType.Queue, TagUsage.Element)]
+        [InputPin(InputType.Queue, TagUsage.None)]
         public InputQueue Input;
 
-        [OutputPin(ScadaType.FloatingPoint)]
+        [OutputPin(ScadaType.Double)]
         public OutputValue Result;
 
         public void Execute()
@@ -160,10 +160,10 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Queue Data")]
     public class SampleQueueDataFunctionBlock : IFunctionBlock, IFunctionBlockSchedule, IFunctionBlockRuntimeState
     {
-        [InputPin(InputType.Queue, TagUsage.Element)]
+        [InputPin(InputType.Queue, TagUsage.None)]
         public InputQueue Queue;
 
-        [OutputPin(ScadaType.TextVariable8)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Result;
 
         private ScheduleData _ScheduleData;
@@ -291,11 +291,11 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Output Schedule Data")]
     public class OutputScheduleDataFunctionBlock : IFunctionBlock, IFunctionBlockSchedule, IFunctionBlockRuntimeState
     {
-        [OutputPin(ScadaType.TextVariable32)]
+        [OutputPin(ScadaType.Text16)]
         public OutputValue Start;
-        [OutputPin(ScadaType.TextVariable32)]
+        [OutputPin(ScadaType.Text16)]
         public OutputValue End;
-        [OutputPin(ScadaType.TextVariable32)]
+        [OutputPin(ScadaType.Text16)]
         public OutputValue Info;
         [OutputPin(ScadaType.Bit)]
         public OutputValue Final;
@@ -404,10 +404,10 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample Alarm Data")]
     public class SampleAlarmDataFunctionBlock : IFunctionBlock, IFunctionBlockSchedule, IFunctionBlockRuntimeState
     {
-        [InputPin(InputType.Alarm, TagUsage.Element)]
+        [InputPin(InputType.Alarms, TagUsage.None)]
         public InputAlarms Alarms;
 
-        [OutputPin(ScadaType.TextVariable8)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Result;
 
         private ScheduleData _ScheduleData;
@@ -524,10 +524,10 @@ namespace SampleFunctionBlocks
     [FunctionBlock(Name = "Sample StringFormat")]
     public class StringFormatFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration
     {
-        [InputPin(InputType.Array, TagUsage.Element)]
+        [InputPin(InputType.TagMulti, TagUsage.None)]
         public InputValue[] Input;
 
-        [OutputPin(ScadaType.TextVariable32)]
+        [OutputPin(ScadaType.Text16)]
         public OutputValue Formatted;
 
         public void Execute()

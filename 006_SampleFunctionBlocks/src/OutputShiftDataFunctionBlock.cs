@@ -14,13 +14,13 @@ namespace SampleFunctionBlocks
     {
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(ScadaType.IEC_STRING)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Start;
 
-        [OutputPin(ScadaType.IEC_STRING)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue End;
 
-        [OutputPin(ScadaType.IEC_STRING)]
+        [OutputPin(ScadaType.Text8)]
         public OutputValue Name;
 
         // if a block needs to access data of a shift block, this can be declared within the iface. An instance of the block is then given to the block through the setter of the property. 

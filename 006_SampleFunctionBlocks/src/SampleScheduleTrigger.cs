@@ -14,11 +14,11 @@ namespace SampleFunctionBlocks
     {
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(ScadaType.IEC_BOOL)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue Schedule;
 
         // only one output of each type can be connected at a time. 
-        [OutputPin(ScadaType.IEC_BOOL)]
+        [OutputPin(ScadaType.Bit)]
         public OutputValue FinalSchedule;
 
         private ScheduleData _ScheduleData;

@@ -14,7 +14,7 @@ namespace SampleFunctionBlocks
         : IFunctionBlock,
         IFunctionBlockSchedule
     {
-        [InputPin(InputType.Register)]
+        [InputPin(InputType.TagSingle)]
         public InputValue Name;
 
         [InputPin(InputType.Queue)]

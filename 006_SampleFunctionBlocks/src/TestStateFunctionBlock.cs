@@ -13,17 +13,17 @@ namespace SampleFunctionBlocks
     public class TestStateFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration
     {
         // input pins are declared with the InputPin attribute
-        // inputs of type state value are declared using InputType.StateValue
+        // inputs of type state value are declared using InputType.StateSingle
         // the fields have to be public and of type InputStateValue
         // The name of the field is used as the pin name 
         // Only   input pins of one specific type can be connected at the same time
 
-        [InputPin(InputType.StateValue)]
+        [InputPin(InputType.StateSingle)]
         public InputStateValue Input;
 
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(OutputType.Sync, ScadaType.IEC_STRING)]
+        [OutputPin(OutputType.Single, ScadaType.Text8)]
         public OutputValue Text;
 
         // Function that are called on execution are determined by Name approach ( Configure, Notify, Initialize, Activate, Deactivate, Execute, ShowConfiguration

@@ -28,7 +28,7 @@ namespace SampleFunctionBlocks
 
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(OutputType.Sync, ScadaType.IEC_STRING)]
+        [OutputPin(OutputType.Single, ScadaType.Text8)]
         public OutputValue Text;
 
         // Function that are called on execution are determined by Name approach ( Configure, Notify, Initialize, Activate, Deactivate, Execute, ShowConfiguration

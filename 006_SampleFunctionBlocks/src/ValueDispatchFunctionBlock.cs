@@ -18,16 +18,16 @@ namespace SampleFunctionBlocks
         // within the additional attribute the Input Type (Tag, Configuration, List (for type state value or state queue), Event count) and the required TagUsage (ignored when input type is counter) can be declared
         // Only   input pins of one specific type can be connected at the same time
         // When a Tag Input is configured to only accept one TagUsage (ignored when input type is counter), PMServer will not allow connections to other pins.
-        [InputPin(InputType.Tag, TagUsage.Binary)]
+        [InputPin(InputType.TagSingle, TagUsage.Bit)]
         public InputValue Binary;
-        [InputPin(InputType.Tag, TagUsage.Value)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue ValueForTrue;
-        [InputPin(InputType.Tag, TagUsage.Value)]
+        [InputPin(InputType.TagSingle, TagUsage.Number)]
         public InputValue ValueForFalse;
 
         // output pins are declared with the OutputPin attribute containing the ScadaType
         // only one output of each type can be connected at a time. 
-        [OutputPin(ScadaType.IEC_UINT)]
+        [OutputPin(ScadaType.Word)]
         public OutputValue Result;
 
         // Function that are called on execution are determined by Name approach ( Configure, Notify, Initialize, Activate, Deactivate, Execute, ShowConfiguration
