@@ -173,7 +173,7 @@ namespace FunctionBlocks.Tests
                 "End = \"" + end.ToShortDateString() + " " + end.ToShortTimeString() + "\"", "Name = Early" }, lines.Skip(1));
         }
 
-        internal const string StateModel = "state 1 Running discrete\nstate 2 Stopped discrete\nstate 0x10003 Fast discrete\nstate 0x10004 Slow";
+        internal const string StateModel = "state 1 Running\nstate 2 Stopped discrete\nstate 0x10003 Fast discrete\nstate 0x10004 Slow";
 
         [Fact]
         public void TestStateValueFormatsTheStateNameThroughTheModel()

@@ -85,11 +85,11 @@ namespace FunctionBlocks.Tests
         [Fact]
         public void TestStateQueueDialogStoresTheCheckedStates()
         {
-            int combos = 0;
+            int[] combos = null;
             bool fastChecked = false;
             DialogDriver.Next(f =>
             {
-                combos = All(f).OfType<StateComboBox>().Count();
+                combos = All(f).OfType<StateComboBox>().Select(c => c.Items.Count).ToArray();
                 var tree = All(f).OfType<StateTreeView>().Single();
                 var running = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Running");
                 var fast = running.Nodes.Cast<TreeNode>().Single(n => n.Text == "Fast");
@@ -103,7 +103,7 @@ namespace FunctionBlocks.Tests
             });
             var lines = Run("block \"Test State Queue\"", StateModel, "queue Input 2026-01-01T08:00:00Z 2026-01-01T09:00:00Z",
                 "config Version=1\\n1\\n65539\\n", "dialog config");
-            Assert.Equal(3, combos);
+            Assert.Equal(new[] { 2, 4, 4 }, combos); // discrete states only; all states; states with at most one parent
             Assert.True(fastChecked);
             Assert.Equal("dialog config = true", lines[1]);
             var values = lines[2].Replace("config = Version=1\\n2\\n", "").Split(new[] { "\\n" }, System.StringSplitOptions.RemoveEmptyEntries);
