@@ -16,15 +16,15 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                     + "The trigger is reset as soon as PM-QUALITY recognized the snap shot.")]
     public class CyclicTriggerFunctionBlock : IFunctionBlock, IFunctionBlockSchedule, IFunctionBlockConfiguration
     {
-        [InputPin(InputType.FromTag, TagUsage.PMQuality_Status,
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask,
             Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit. ")]
         public InputValue State = null;
 
-        [InputPin(InputType.FromTag, TagUsage.PMQuality_Write_Snapshotrequest,
+        [InputPin(InputType.TagSingle, TagUsage.Number,
             Description = "Connect this Pin to the tag, where PM-QUALITY writes back its state of snap shot trigger.")]
         public InputValue TriggerState;
 
-        [OutputPin(ScadaType.Tag_DINT,
+        [OutputPin(ScadaType.SDWord,
             Description = "This pin is used to execute the snap shot in PM-QUALITY; the snap shot must be triggered, if this value turns to 1.")]
         public OutputValue Trigger;
 

@@ -15,25 +15,25 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         Description = "This function blocks defers the batch end to the point until the values of schedules are calculated and taken by PM-QUALITY.")]
     public class DeferBatchEndFunctionBlock : IFunctionBlock, IFunctionBlockTrace
     {
-        [InputPin(InputType.FromTag, TagUsage.PMQuality_FixedBatch_Batchactive,
+        [InputPin(InputType.TagSingle, TagUsage.Bit,
             Description = "Connect this Pin to the tag, where the Batch Active state is written to.")]
         public InputValue InputBatchActive;
         
-        [InputPin(InputType.FromTag, TagUsage.PMQuality_Write_Snapshotrequest, 
+        [InputPin(InputType.TagSingle, TagUsage.Number, 
             Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit. ")]
         public InputValue State;
 
-        [InputPin(InputType.FromTag, TagUsage.PMQuality_Write_Snapshotrequest,
+        [InputPin(InputType.TagSingle, TagUsage.Number,
             Description = "Connect this Pin to the tag, where PM-QUALITY writes back its state of snap shot trigger.")]
         public InputValue EndTriggerState;
 
-        [OutputPin(ScadaType.Tag_BOOL, Description = "The resulting batch active state - connect this with PM-QUALITY.")]
+        [OutputPin(ScadaType.Bit, Description = "The resulting batch active state - connect this with PM-QUALITY.")]
         public OutputValue OutputBatchActive;
 
-        [OutputPin(ScadaType.Tag_DINT, Description = "The resulting snap shot trigger - connect this with PM-QUALITY.")]
+        [OutputPin(ScadaType.SDWord, Description = "The resulting snap shot trigger - connect this with PM-QUALITY.")]
         public OutputValue EndTrigger;
 
-        [OutputPin(ScadaType.Tag_DINT,
+        [OutputPin(ScadaType.SDWord,
             Description = "This value returns a constant with bit 5 set - this can be used in PM-QUALITY for automatically release a batch.")]
         public OutputValue BatchStateFinished = new OutputValue(32);
 
@@ -41,12 +41,12 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         {
             // Both pins are required and must carry the ACTIVE tag-state flags, or the block
             // throws. EndTriggerState is optional; without it the end trigger reads as 0.
-            if (((int)InputBatchActive.TagState & (int)InputValue.EState.ACTIVE) != (int)InputValue.EState.ACTIVE)
+            if (((int)InputBatchActive.TagState & (int)TagState.Ok) != (int)TagState.Ok)
             {
                 throw new ArgumentException("Invalid TagState", "InputBatchActive");
             }
 
-            if (((int)State.TagState & (int)InputValue.EState.ACTIVE) != (int)InputValue.EState.ACTIVE)
+            if (((int)State.TagState & (int)TagState.Ok) != (int)TagState.Ok)
             {
                 throw new ArgumentException("Invalid TagState", "State");
             }

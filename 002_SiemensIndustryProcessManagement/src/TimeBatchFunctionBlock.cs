@@ -1,6 +1,5 @@
 using Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDefinitions;
 using Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks;
-using Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks.Properties;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,28 +18,28 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                                           , IFunctionBlockShift
                                           , IFunctionBlockTrace
     {
-        [InputPin( InputType.Static, TagUsage.BitQualityRuleIntern, Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit." )]
+        [InputPin( InputType.TagSingle, TagUsage.Bitmask, Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit." )]
         public InputValue State;
 
-        [InputPin( InputType.Static, TagUsage.BitQualitySnapShot, Description = "Connect this Pin to the tag, where PM-QUALITY writes back its state of snap shot end trigger."  )]
+        [InputPin( InputType.TagSingle, TagUsage.Number, Description = "Connect this Pin to the tag, where PM-QUALITY writes back its state of snap shot end trigger."  )]
         public InputValue EndTriggerState;
 
-        [InputPin( InputType.List, TagUsage.BitQualitySnapShot, Description = "Connect this Pin with the trigger results of calculations that should be included as snap shot just before the batch ends."  )]
+        [InputPin( InputType.TagMulti, TagUsage.Number, Description = "Connect this Pin with the trigger results of calculations that should be included as snap shot just before the batch ends."  )]
         public InputValue[] CalculationTriggers;
 
         [OutputPin( ScadaType.Bit, Description = "Connect this Pin to the tag, where PM-QUALITY reads the batch active state." )]
         public OutputValue BatchActive;
 
-        [OutputPin( ScadaType.Text, Description = "Connect this Pin to the tag, where PM-QUALITY reads its job name (optionally)." )]
+        [OutputPin( ScadaType.Text8, Description = "Connect this Pin to the tag, where PM-QUALITY reads its job name (optionally)." )]
         public OutputValue JobName;
 
-        [OutputPin( ScadaType.Text, Description = "Connect this Pin to the tag, where PM-QUALITY reads its batch name." )]
+        [OutputPin( ScadaType.Text8, Description = "Connect this Pin to the tag, where PM-QUALITY reads its batch name." )]
         public OutputValue BatchName;
 
-        [OutputPin( ScadaType.DW, Description = "This value is set to 1 before the batch is finished - you can use this value in PM-QUALITY to create a final snap shot. Value is only set, if EndTriggerState is connected to a source." )]
+        [OutputPin( ScadaType.DWord, Description = "This value is set to 1 before the batch is finished - you can use this value in PM-QUALITY to create a final snap shot. Value is only set, if EndTriggerState is connected to a source." )]
         public OutputValue EndTrigger;
 
-        [OutputPin( ScadaType.DW, Description = "This value returns a constant with bit 5 set - this can be used in PM-QUALITY to automatically release a batch.")]
+        [OutputPin( ScadaType.DWord, Description = "This value returns a constant with bit 5 set - this can be used in PM-QUALITY to automatically release a batch.")]
         public OutputValue BatchStateFinished = new OutputValue(32);
 
         private IFunctionBlockTracer _Tracer = null;

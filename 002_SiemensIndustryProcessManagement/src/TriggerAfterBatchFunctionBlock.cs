@@ -17,8 +17,8 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         // InputPins
 
         [InputPin(
-              InputType.Tag
-            , TagUsage.PMQUALITYTriggerState
+              InputType.TagSingle
+            , TagUsage.Number
             , Description = "Connect this Pin to the tag, where PM-QUALITY writes back its state of snap shot trigger.")]
         public InputValue TriggerState = null;
 
@@ -28,7 +28,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         /// Output Pin Trigger
         /// </summary>
         [OutputPin(
-              ScadaType.BOOL
+              ScadaType.Bit
             , Description = "This pin is used to execute the snap shot trigger in PM-QUALITY; the snap shot must be triggered, if this value turns to 1.")]
         public OutputValue Trigger = null;
 
@@ -36,7 +36,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         /// Output Pin TriggerBatchName
         /// </summary>
         [OutputPin(
-              ScadaType.STRING
+              ScadaType.Text8
             , Description = "This pin tells PM-QUALITY to which batch the snap shot should be recorded.")]
         public OutputValue TriggerBatchName = null;
 
@@ -139,7 +139,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         {
             get
             {
-                return Properties.Resources.Quality;
+                return Resources.Quality;
             }
         }
 

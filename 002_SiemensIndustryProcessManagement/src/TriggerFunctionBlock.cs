@@ -29,8 +29,8 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         /// Input for Status
         /// </summary>
         [InputPin(
-              InputType.Tag
-            , TagUsage.PMQUALITYState
+              InputType.TagSingle
+            , TagUsage.Bitmask
             , Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit. \r\n\r\nTypically this is the internal tag of the @Eval station generated for the State-Pin of the PM-QUALITY TimeBatch function block.")]
         public InputValue State = null;
 
@@ -40,7 +40,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         /// Trigger at the of the batch
         /// </summary>
         [OutputPin(
-              ScadaType.BOOL
+              ScadaType.Bit
             , Description = "Connect this pin to the CalculationTriggers pin of PM-QUALITY TimeBatch function block. \r\n\r\nThe snap shot in PM-QUALITY is triggered through the EndTrigger pin of PM-QUALITY TimeBatch function block.")]
         public OutputValue Trigger = null;
 
@@ -77,7 +77,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
             // Tag quality must include every GOOD bit; otherwise the block throws instead of
             // acting on a questionable status.
-            if( (State.TagState & TagState.GOOD ) != TagState.GOOD)
+            if( (State.TagState & TagState.Ok ) != TagState.Ok)
                 throw new ArgumentException("Invalid TagState", "State");
 
             // Only bit 1 (value 2) of the status matters; e.g. 3 or 6 count as received, 1 or 4 do
@@ -115,7 +115,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         {
             get
             {
-                return Properties.Resources.Quality;
+                return Resources.Quality;
             }
         }
 
