@@ -393,6 +393,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                 return;
 
             UpdateJobNameSample();
+            SetControlStates();
         }
 
         /// <summary>
