@@ -104,6 +104,8 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             this.AcceptButton = this._OkButton;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoSize = true;
+            this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.CancelButton = this._CancelButton;
             this.ClientSize = new System.Drawing.Size(288, 95);
             this.ControlBox = false;
@@ -114,6 +116,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "CyclicTriggerConfigurationDlg";
+            this.Padding = new System.Windows.Forms.Padding(8);
             this.ShowInTaskbar = false;
             this.Text = "PM-QUALITY Cyclic Schedule Trigger Configuration";
             this.ResumeLayout(false);
