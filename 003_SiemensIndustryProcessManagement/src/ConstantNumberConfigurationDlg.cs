@@ -34,6 +34,16 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             }
         }
 
+        private void ConstantNumberConfigurationDlg_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            double number;
+            if (DialogResult == DialogResult.OK && !Double.TryParse(_ConstantNumberTextBox.Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
+            {
+                MessageBox.Show(this, "The number must be written with a decimal point, for example 12.5.", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                e.Cancel = true;
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -107,6 +117,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.Text = "Constant Number";
+            this.FormClosing += new FormClosingEventHandler(this.ConstantNumberConfigurationDlg_FormClosing);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
