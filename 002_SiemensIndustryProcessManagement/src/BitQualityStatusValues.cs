@@ -1,7 +1,7 @@
 namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 {
     /// <summary>
-    /// Bits of the status PM-QUALITY writes back for the production unit.
+    /// Bits of the status tag the quality system writes back for the production unit (the State pins).
     /// </summary>
     public enum BitQualityStatusValues
     {

@@ -118,7 +118,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             this.Name = "CyclicTriggerConfigurationDlg";
             this.Padding = new System.Windows.Forms.Padding(8);
             this.ShowInTaskbar = false;
-            this.Text = "PM-QUALITY Cyclic Schedule Trigger Configuration";
+            this.Text = "Cyclic Schedule Trigger Configuration";
             this.ResumeLayout(false);
             this.PerformLayout();
 
