@@ -9,7 +9,7 @@ namespace FunctionBlocks.Tests
     // 002's batch and trigger blocks, run through the host stand-in.
     public class BatchBlocksTests
     {
-        const string TimeBatch = "block \"PM-QUALITY TimeBatch\"";
+        const string TimeBatch = "block TimeBatchFunctionBlock";
         const string Hour = "2026-12-14T08:00:00Z 2026-12-14T09:00:00Z 2026-12-14T08:00:00Z 2026-12-14T09:00:00Z 2026-12-14T09:00:00Z";
 
         static List<string> Run(params string[] lines)
@@ -106,7 +106,7 @@ namespace FunctionBlocks.Tests
         [Fact]
         public void DeferBatchEndHoldsBatchUntilEndSnapshotTaken()
         {
-            var lines = Run("block \"PM-QUALITY DeferBatchEnd\"",
+            var lines = Run("block DeferBatchEndFunctionBlock",
                 "value InputBatchActive 1", "value State 0", "value EndTriggerState 0", "execute",
                 "value State 2", "execute", "value InputBatchActive 0", "execute", "execute",
                 "value EndTriggerState 1", "execute", "value State 0", "execute",
@@ -118,7 +118,7 @@ namespace FunctionBlocks.Tests
         [Fact]
         public void CyclicTriggerPulsesOncePerReadyResult()
         {
-            var lines = Run("block \"PM-QUALITY Cyclic Schedule Trigger\"", "value State 2", "value TriggerState 0",
+            var lines = Run("block CyclicTriggerFunctionBlock", "value State 2", "value TriggerState 0",
                 "schedule " + Hour + " false", "execute",
                 "schedule " + Hour + " true", "execute", "execute", "value TriggerState 1", "execute", "execute",
                 "value TriggerState 0", "execute", "config Version=1\\nWithGliding=True", "schedule " + Hour + " false", "execute",
@@ -131,14 +131,14 @@ namespace FunctionBlocks.Tests
         [InlineData("Version=1\\nGliding=True", "Could not deserialize - the input has not the expected format")]
         public void CyclicTriggerConfigurationErrors(string config, string message)
         {
-            var lines = Run("block \"PM-QUALITY Cyclic Schedule Trigger\"", "config " + config, "show config");
+            var lines = Run("block CyclicTriggerFunctionBlock", "config " + config, "show config");
             Assert.Equal(new[] { "error: FormatException: " + message, "config = Version=1\\nWithGliding=False\\n" }, lines.Skip(1));
         }
 
         [Fact]
         public void TimeBatchCalculationLatchesFinalEventWhileRequested()
         {
-            var lines = Run("block \"PM-QUALITY TimeBatch Calculation\"", "value State 2",
+            var lines = Run("block TriggerFunctionBlock", "value State 2",
                 "schedule " + Hour + " false", "execute", "schedule " + Hour + " true", "execute", "execute",
                 "value State 1", "execute", "value State 2 Timeout", "execute");
             Assert.Equal(new[] { "0", "1", "1", "0", "0" }, Out(lines, "Trigger"));
@@ -148,7 +148,7 @@ namespace FunctionBlocks.Tests
         [Fact]
         public void DynamicScheduleTriggerFiresWithTheScheduleInfo()
         {
-            var lines = Run("block \"PM-QUALITY Dynamic Schedule Trigger\"", "value TriggerState false", "execute",
+            var lines = Run("block TriggerAfterBatchFunctionBlock", "value TriggerState false", "execute",
                 "schedule " + Hour + " true B1", "execute", "schedule " + Hour + " true B2", "execute",
                 "value TriggerState true", "execute");
             Assert.Equal(new[] { "0", "1", "1", "0" }, Out(lines, "Trigger"));

@@ -21,7 +21,7 @@ namespace FunctionBlocks.Tests
                 DialogDriver.Find<RadioButton>(form, "_WeekIntervalRadioButton").PerformClick();
                 DialogDriver.Click(form, "_OkButton");
             });
-            var lines = ScenarioRunner.Run("block \"PM-QUALITY TimeBatch\"\ndialog config");
+            var lines = ScenarioRunner.Run("block TimeBatchFunctionBlock\ndialog config");
             Assert.False(okWithBadPattern);
             Assert.Equal("dialog config = true", lines[1]);
             Assert.Contains("\\nInterval=Week\\n", lines[2]);
@@ -38,7 +38,7 @@ namespace FunctionBlocks.Tests
                 DialogDriver.Find<CheckBox>(form, "_WithGlidingCheckBox").Checked = true;
                 DialogDriver.Click(form, button);
             });
-            var lines = ScenarioRunner.Run("block \"PM-QUALITY Cyclic Schedule Trigger\"\ndialog config");
+            var lines = ScenarioRunner.Run("block CyclicTriggerFunctionBlock\ndialog config");
             Assert.Equal(new[] { "dialog config = " + result, "config = Version=1\\nWithGliding=" + gliding + "\\n" }, lines.Skip(1));
         }
     }
