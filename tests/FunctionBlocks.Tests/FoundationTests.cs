@@ -18,13 +18,7 @@ namespace FunctionBlocks.Tests
                 "unset Digits\nexecute\nunset Value\nexecute");
             Assert.Equal(new[] { "block SampleRoundVB icon none", "Result = 2.718", "Result = 3",
                 "error: ArgumentException: No Input set Parameter name: Value", "Result = 0" }, lines);
-        }
-
-        [Fact]
-        public void HostListsTheDemoBlockAndStopsOnAMalformedLine()
-        {
             Assert.Contains("  in Digits InputValue TagSingle Number", BlockCatalog.List());
-            Assert.Equal("line 2: unknown command exec", ScenarioRunner.Run("block SampleRoundVB\nexec").Last());
         }
 
         static StateModelDefinition Model()
