@@ -12,19 +12,19 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
   [System.ComponentModel.Category("Alarms")]
   public class AlarmDurationFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration {
 
-    [InputPin(InputType.Alarms, TagUsage.AlarmPDL)]
+    [InputPin(InputType.Alarms, TagUsage.None)]
     public InputAlarms Alarms;
 
     [InputPin(InputType.StateQueue)]
     public InputStateQueue States;
 
-    [OutputPin(ScadaType.Int64)]
+    [OutputPin(ScadaType.Double)]
     public OutputValue ResultSeconds;
 
-    [OutputPin(ScadaType.Int64)]
+    [OutputPin(ScadaType.Double)]
     public OutputValue ResultMinutes;
 
-    [OutputPin(ScadaType.Int64)]
+    [OutputPin(ScadaType.Double)]
     public OutputValue ResultHours;
 
     private ConfigurationData _Data = new ConfigurationData();
@@ -43,9 +43,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
     public void Execute() {
       if(Alarms != null) {
-        // This passes null, so every instance matches, whatever instance is stored in the
-        // configuration.
-        IEnumerable<TimeRange> alarmRanges = GetAlarmRanges(Alarms, _Data.AlarmNumber, null);
+        // Without WithAlarmInstance this passes null, so every instance matches.
+        IEnumerable<TimeRange> alarmRanges = GetAlarmRanges(Alarms, _Data.AlarmNumber, _Data.WithAlarmInstance ? _Data.AlarmInstance : null);
         // With no required states, the whole evaluation period counts, so only the alarm ranges
         // limit the result.
         IEnumerable<TimeRange> stateRanges = new TimeRange[] {
@@ -88,33 +87,34 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     /// <param name="instance">The instance of the alarm, null means any instance</param>
     private static IEnumerable<TimeRange> GetAlarmRanges(InputAlarms alarms, uint number, string instance) {
       IDictionary<string, Alarm> active = new Dictionary<string, Alarm>();
+      DateTime begin = DateTime.MinValue;
       foreach(Alarm alarm in alarms.Items) {
         // Only Active and Inactive states change the result; an Inactive with no matching open
         // Active is ignored.
         if((number == 0 || alarm.Number == number) && (null == instance || instance == alarm.Instance)) {
-          if(alarm.State == AlarmState.Active) {
+          if(alarm.State == AlarmState.In) {
             // A repeated Active for an instance that is already open keeps the first timestamp, so
             // the range starts at the earliest activation.
             if(!active.ContainsKey(alarm.Instance)) {
+              if(active.Count == 0) begin = alarm.TimeStamp;
               active[alarm.Instance] = alarm;
             }
           }
           else 
-            if(alarm.State == AlarmState.Inactive && active.ContainsKey(alarm.Instance)) {
+            if(alarm.State == AlarmState.Out && active.ContainsKey(alarm.Instance)) {
               // Overlapping instances form one range: it opens with the first instance to activate
               // and closes only when the last active instance clears.
-              Alarm start = active[alarm.Instance];
               active.Remove(alarm.Instance);
               if(active.Count == 0) {
-                yield return new TimeRange(start.TimeStamp, alarm.TimeStamp);
+                yield return new TimeRange(begin, alarm.TimeStamp);
               }
             }
         }
       }
-      // Alarms still active when the input ends give one range from the earliest such activation
-      // to the end of the period.
+      // Alarms still active when the input ends give one range from the first activation of
+      // their overlap to the end of the period.
       if(active.Count > 0) {
-        TimeRange range = new TimeRange(alarms.End, alarms.End);
+        TimeRange range = new TimeRange(begin, alarms.End);
         foreach(Alarm alarm in active.Values) {
           range.Begin = Min(range.Begin, alarm.TimeStamp);
         }

@@ -72,8 +72,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
 
             /// <summary>
-            /// Accepts every station, number and instance, the states Normal, Disturbence and
-            /// Acked, and no text-block exclusions.
+            /// Accepts every station, number and instance, the states Out, In and
+            /// Ack, and no text-block exclusions.
             /// </summary>
             public void SetDefault() {
 
@@ -81,7 +81,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 StationIdParser.Parse("*", CultureInfo.InvariantCulture);
                 NumberParser.Parse("*", CultureInfo.InvariantCulture);
                 InstanceParser = new WildcardParser("*");
-                AlarmStates = new List<AlarmState>(new AlarmState[] {AlarmState.Normal, AlarmState.Disturbence, AlarmState.Acked});
+                AlarmStates = new List<AlarmState>(new AlarmState[] {AlarmState.Out, AlarmState.In, AlarmState.Ack});
                 Blocks = new Dictionary<string, WildcardParser>();
             }
 

@@ -275,8 +275,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             {
                 if (bHex)
                 {
-                    // Hex values print without the "0x" prefix.
-                    sb.Append( ((int)dValue).ToString("x", ci) );
+                    // Hex values print with the "0x" prefix, so Parse reads them as hex again.
+                    sb.Append( "0x" + ((int)dValue).ToString("x", ci) );
                 }
                 else
                 {

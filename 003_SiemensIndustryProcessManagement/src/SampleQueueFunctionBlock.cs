@@ -16,7 +16,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     [Category("Queue")]
     public class SampleQueueFunctionBlock : IFunctionBlock, IFunctionBlockConfiguration
     {
-        [InputPin(InputType.Queue, TagUsage.Analog)]
+        [InputPin(InputType.Queue, TagUsage.Number)]
         public InputQueue Input;
 
         [OutputPin(OutputType.Queue, ScadaType.Double)]
@@ -117,11 +117,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                             // loop has already passed the earlier one.
                             var inOutDifD = difD / (timestampDif.TotalSeconds) * timestampCurrentDif.TotalSeconds;
                             var calcD = inD + inOutDifD;
-                            values.Add(new OutputQueueValue(currentTime, calcD, inVal.TagState | TagState.Calculated));
+                            values.Add(new OutputQueueValue(currentTime, calcD, inVal.TagState | TagState.Synthetic));
                     }
                     else if (currentTime <= input.End)
                     {
-                        values.Add(new OutputQueueValue(currentTime, inVal.Value, inVal.TagState | TagState.Calculated));
+                        values.Add(new OutputQueueValue(currentTime, inVal.Value, inVal.TagState | TagState.Synthetic));
                     }
                     if (doLastStep)
                     {
@@ -179,7 +179,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                     // sample still exists.
                     if ((nextVal != null) || (currentTime <= input.End))
                     {
-                        values.Add(new OutputQueueValue(currentTime, inVal.Value, inVal.TagState | TagState.Calculated));
+                        values.Add(new OutputQueueValue(currentTime, inVal.Value, inVal.TagState | TagState.Synthetic));
                     }
                     if (doLastStep)
                     {
@@ -237,7 +237,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                         // index - 1 is the sample in force at currentTime, the start of the
                         // time-weighted walk.
                         var avg = _AverageInInterval(input, index - 1, currentTime, averageEnd);
-                        values.Add(new OutputQueueValue(plotTimeStamp, avg, TagState.Calculated | TagState.Average));
+                        values.Add(new OutputQueueValue(plotTimeStamp, avg, TagState.Synthetic | TagState.Ok));
                     }
                     if (doLastStep)
                     {

@@ -179,34 +179,34 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 		}
 		private ConfigurationClass _Configuration = new ConfigurationClass();
 
-		[InputPin(InputType.OnlyOnline, TagUsage.Value)]
+		[InputPin(InputType.Queue, TagUsage.Number)]
 		public InputQueue Input;
 
-		[OutputPin(ScadaType.Int32)]
+		[OutputPin(ScadaType.SDWord)]
 		public OutputValue N;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue2 Min;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue2 Max;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Range;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Sum;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Average;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue StdDev;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Variance;
 
-		[OutputPin(ScadaType.ScadaFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Integral;
 
 		/// <summary>

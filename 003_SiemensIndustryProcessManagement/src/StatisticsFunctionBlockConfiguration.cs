@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System;
-using Siemens.Industry.ProcessManagement.PMServer.FunctionTools;
-using Siemens.Industry.ProcessManagement.PMServer.FunctionDefinitions;
-using Siemens.Industry.ProcessManagement.PMServer.FunctionTools.Configuration;
 using Siemens.Industry.ProcessManagement.SharedCode.UI;
 
 namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunctionBlocks

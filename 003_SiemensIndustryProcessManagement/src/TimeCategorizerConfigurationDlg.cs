@@ -5,7 +5,6 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     using System.Globalization;
     using System.Windows.Forms;
 
-    using Siemens.Industry.ProcessManagement.PMServer.DataBehaviorTools;
 
     /// <summary>
     /// A dialog for configurationg the Time Categorizer function block

@@ -16,7 +16,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 	{
 		private const int NumOutputs = 5;
 
-		[InputPin(InputType.Before, TagUsage.Single)]
+		[InputPin(InputType.Queue, TagUsage.Number)]
 		public InputQueue Input;
 
 		public class Category

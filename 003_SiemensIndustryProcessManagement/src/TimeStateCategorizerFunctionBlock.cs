@@ -127,24 +127,24 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			#endregion
 		}
 
-		[InputPin(InputType.Object, TagUsage.StateQueue)]
+		[InputPin(InputType.StateQueue, TagUsage.State)]
 		public InputStateQueue Input;
 
 		private ConfigurationClass _Configuration = new ConfigurationClass();
 
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Category_1 = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Category_2 = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Category_3 = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Category_4 = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Category_5 = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Other = new OutputValue(0);
-		[OutputPin(ScadaType.DoubleFloat)]
+		[OutputPin(ScadaType.Double)]
 		public OutputValue Total = new OutputValue(0);
 
 		public TimeStateCategorizerFunctionBlock()

@@ -13,52 +13,52 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     {
         const int NumOutputs = 10;
 
-        [InputPin(InputType.ArchiveAlarms, TagUsage.Input)]
+        [InputPin(InputType.Alarms, TagUsage.None)]
         public InputAlarms Alarms;
 
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Total;
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Rest;
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm1Number { get { return _AlarmNumbers[0]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm1Count { get { return _AlarmCounts[0]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm2Number { get { return _AlarmNumbers[1]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm2Count { get { return _AlarmCounts[1]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm3Number { get { return _AlarmNumbers[2]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm3Count { get { return _AlarmCounts[2]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm4Number { get { return _AlarmNumbers[3]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm4Count { get { return _AlarmCounts[3]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm5Number { get { return _AlarmNumbers[4]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm5Count { get { return _AlarmCounts[4]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm6Number { get { return _AlarmNumbers[5]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm6Count { get { return _AlarmCounts[5]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm7Number { get { return _AlarmNumbers[6]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm7Count { get { return _AlarmCounts[6]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm8Number { get { return _AlarmNumbers[7]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm8Count { get { return _AlarmCounts[7]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm9Number { get { return _AlarmNumbers[8]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm9Count { get { return _AlarmCounts[8]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm10Number { get { return _AlarmNumbers[9]; } }
-        [OutputPin(ScadaType.Int32)]
+        [OutputPin(ScadaType.SDWord)]
         public OutputValue Alarm10Count { get { return _AlarmCounts[9]; } }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.Common
       regexPattern = regexPattern.Replace(Regex.Escape("?"), ".");
       // Regex.Escape escapes "#", so a literal # in the pattern stands for one digit.
       regexPattern = regexPattern.Replace(Regex.Escape("#"), @"[0-9]");
-      regexPattern = regexPattern.Replace(Regex.Escape("[!"), @"[!");
+      regexPattern = regexPattern.Replace(Regex.Escape("[!"), @"[^");
       regexPattern = regexPattern.Replace(Regex.Escape("["), "[");
       regexPattern = regexPattern.Replace(Regex.Escape("]"), "]");
 
@@ -90,7 +90,7 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.Common
       regexPattern = regexPattern.Replace(Regex.Escape("*"), ".*");
       regexPattern = regexPattern.Replace(Regex.Escape("?"), ".");
       regexPattern = regexPattern.Replace(Regex.Escape("#"), @"[0-9]");
-      regexPattern = regexPattern.Replace(Regex.Escape("[!"), @"[!");
+      regexPattern = regexPattern.Replace(Regex.Escape("[!"), @"[^");
       regexPattern = regexPattern.Replace(Regex.Escape("["), "[");
       regexPattern = regexPattern.Replace(Regex.Escape("]"), "]");
 
