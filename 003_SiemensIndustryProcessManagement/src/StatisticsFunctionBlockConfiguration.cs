@@ -282,6 +282,23 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             }
         }
 
+        /// <summary>
+        /// Gives the grid the properties of Row itself, so one descriptor serves every row type
+        /// (Mono's binding would otherwise take them from the first row, an AverageRow).
+        /// </summary>
+        private class RowList : BindingList<Row>, ITypedList
+        {
+            public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+            {
+                return TypeDescriptor.GetProperties(typeof(Row));
+            }
+
+            public string GetListName(PropertyDescriptor[] listAccessors)
+            {
+                return "";
+            }
+        }
+
         private class IntegralRow : Row
         {
             /// <summary>
@@ -359,7 +376,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // after construction and before showing is used. The third Row argument is true only
             // for Maximum, Minimum and Range. The other plain rows cannot turn synthetic border
             // values on.
-            var list = new BindingList<Row>();
+            var list = new RowList();
             list.Add(new AverageRow("Average", Configuration.AvgCalculation));
             list.Add(new IntegralRow("Integral", Configuration.IntegralCalculation));
             list.Add(new Row("Maximum", Configuration.MaxCalculation, true));
