@@ -112,7 +112,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
-            CyclicTriggerConfigurationDlg configurationDialog = new CyclicTriggerConfigurationDlg();
+            using CyclicTriggerConfigurationDlg configurationDialog = new CyclicTriggerConfigurationDlg();
             // The dialog edits a clone, so cancelling leaves the active configuration unchanged.
             configurationDialog.Configuration = _Configuration.Clone();
             if (configurationDialog.ShowDialog(hwndParent) == System.Windows.Forms.DialogResult.Cancel)

@@ -19,7 +19,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             Description = "Connect this Pin to the tag, where the Batch Active state is written to.")]
         public InputValue InputBatchActive;
         
-        [InputPin(InputType.TagSingle, TagUsage.Number, 
+        [InputPin(InputType.TagSingle, TagUsage.Bitmask, 
             Description = "Connect this Pin to the tag, where PM-QUALITY writes back its status for the production unit. ")]
         public InputValue State;
 
@@ -107,9 +107,15 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                         break;
 
                     case RuntimeState.BatchStopping:
+                        // Without a trigger pin no end snapshot is awaited, so the batch end is
+                        // passed on.
                         if (isTriggerConnected)
                         {
                             this._State = RuntimeState.BatchStoppingSnapshotTriggered;
+                        }
+                        else
+                        {
+                            this._State = RuntimeState.BatchStoppingSnapshotTaken;
                         }
 
                         break;

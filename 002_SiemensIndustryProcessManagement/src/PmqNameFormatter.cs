@@ -126,12 +126,13 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                         case "w":
                             // This is ISO-style week numbering, with weeks starting on Monday.
                             // Week 1 is the first week that has at least four days in the new
-                            // year.
-                            weekOfYear = _Calendar.GetWeekOfYear( dt, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday );
+                            // year. A date is counted in the week of its Thursday, so the last
+                            // Monday to Wednesday of December can be in week 1.
+                            weekOfYear = _Calendar.GetWeekOfYear( dt.AddDays( 3 - ( (int)dt.DayOfWeek + 6 ) % 7 ), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday );
                             sb.Append( weekOfYear.ToString( "D", fp ) );
                             break;
                         case "ww":
-                            weekOfYear = _Calendar.GetWeekOfYear( dt, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday );
+                            weekOfYear = _Calendar.GetWeekOfYear( dt.AddDays( 3 - ( (int)dt.DayOfWeek + 6 ) % 7 ), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday );
                             sb.Append( weekOfYear.ToString( "D2", fp ) );
                             break;
                         case "Shift":

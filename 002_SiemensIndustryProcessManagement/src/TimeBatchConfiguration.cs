@@ -8,7 +8,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
     /// <summary>
     /// Settings for cutting quality data into time batches, stored as versioned key=value lines.
-    /// Instances are copied with Clone, which shares the name arrays.
+    /// Instances are copied with Clone, which copies the name arrays too.
     /// </summary>
     public class TimeBatchConfiguration : ICloneable
     {
@@ -80,8 +80,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                         case "MonthName11":
                             {
                                 // The key suffix gives the slot, e.g. "MonthName10" writes
-                                // MonthNames[10]. The element is written into the existing array,
-                                // so a clone sharing it sees the change too.
+                                // MonthNames[10]. The element is written into the existing array.
                                 int index = int.Parse (name.Substring ("MonthName".Length), System.Globalization.CultureInfo.InvariantCulture);
                                 this.MonthNames[index] = value;
                             }
@@ -144,12 +143,14 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         }
 
         /// <summary>
-        /// MemberwiseClone copies references, so MonthNames and DayNames are the same arrays in
-        /// both copies.
+        /// MemberwiseClone copies references, so MonthNames and DayNames are copied on their own.
         /// </summary>
         public TimeBatchConfiguration Clone ()
         {
-            return (TimeBatchConfiguration)this.MemberwiseClone ();
+            TimeBatchConfiguration clone = (TimeBatchConfiguration)this.MemberwiseClone ();
+            clone.MonthNames = (string[])this.MonthNames.Clone ();
+            clone.DayNames = (string[])this.DayNames.Clone ();
+            return clone;
         }
 
         object ICloneable.Clone ()

@@ -344,7 +344,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         {
             var result = false;
 
-            var dlg = new TimeBatchConfigurationDlg();
+            using var dlg = new TimeBatchConfigurationDlg();
             // The dialog edits a clone, so cancelling leaves the live configuration untouched.
             dlg.Value = _Configuration.Clone();
             if( dlg.ShowDialog( hwndParent ) == DialogResult.OK )

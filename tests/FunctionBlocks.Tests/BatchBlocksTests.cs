@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FunctionBlockHost;
+using Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks;
 using Xunit;
 
 namespace FunctionBlocks.Tests
@@ -22,11 +23,12 @@ namespace FunctionBlocks.Tests
             return lines.Where(l => l.StartsWith(pin + " = ")).Select(l => l.Substring(pin.Length + 3)).ToArray();
         }
 
-        // A shift starting at this local time, as the host's UTC time text.
+        // A shift starting at this local time on day `day` of January 2026 (0 and below reach back into December), as
+        // the host's UTC time text.
         static string Shift(int day, int hour, string name)
         {
             Func<DateTime, string> utc = t => t.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'");
-            var start = new DateTime(2026, 1, day, hour, 5, 0, DateTimeKind.Local);
+            var start = new DateTime(2026, 1, 1, hour, 5, 0, DateTimeKind.Local).AddDays(day - 1);
             return "shift " + utc(start) + " " + utc(start.AddHours(8)) + " " + name;
         }
 
@@ -79,17 +81,19 @@ namespace FunctionBlocks.Tests
             Assert.DoesNotContain(lines, l => l.StartsWith("trace:"));
         }
 
-        // Shift mode formats the shift's local start, here Sunday 2026-01-04 07:05 (ISO week 1).
+        // Shift mode formats the shift's local start, here Sunday 2026-01-04 07:05 (ISO week 1), or Monday 2025-12-29,
+        // which ISO counts in week 1 of 2026 too.
         [Theory]
         [InlineData("@yyyy@-@yy@-@MM@-@M@-@dd@-@d@", "2026-26-01-1-04-4")]
         [InlineData("@HH@:@mm@/@H@h@m@", "07:05/7h5")]
         [InlineData("W@w@/@ww@", "W1/01")]
+        [InlineData("W@w@/@ww@", "W1/01", -2)]
         [InlineData("@ddd@_@MMM@", "Sun*_Jan*")]
         [InlineData("@Shift@ 100@@", "\"Early 100@\"")]
-        public void NamePlaceholders(string pattern, string expected)
+        public void NamePlaceholders(string pattern, string expected, int day = 4)
         {
             var lines = Run(TimeBatch, "config Version=3\\nInterval=Shift\\nDayName0=Sun*\\nMonthName0=Jan*\\nBatchNamePattern=" + pattern,
-                "value State 0", Shift(4, 7, "Early"), "execute");
+                "value State 0", Shift(day, 7, "Early"), "execute");
             Assert.Equal(new[] { expected }, Out(lines, "BatchName"));
         }
 
@@ -113,6 +117,25 @@ namespace FunctionBlocks.Tests
                 "value InputBatchActive 1", "execute", "value State 6", "execute");
             Assert.Equal(new[] { "true", "true", "true", "true", "false", "false", "true", "false" }, Out(lines, "OutputBatchActive"));
             Assert.Equal(new[] { "0", "0", "1", "1", "0", "0", "0", "0" }, Out(lines, "EndTrigger"));
+        }
+
+        [Fact]
+        public void DeferBatchEndWithoutEndTriggerPinPassesBatchEndOn()
+        {
+            var lines = Run("block DeferBatchEndFunctionBlock", "unset EndTriggerState",
+                "value InputBatchActive 1", "value State 2", "execute", "execute", "value InputBatchActive 0", "execute", "execute",
+                "value State 0", "execute");
+            Assert.Equal(new[] { "true", "true", "true", "false", "false" }, Out(lines, "OutputBatchActive"));
+        }
+
+        [Fact]
+        public void TimeBatchConfigurationCloneKeepsItsOwnNames()
+        {
+            var original = new TimeBatchConfiguration();
+            var clone = original.Clone();
+            clone.Deserialize("Version=3\nMonthName0=Jan*\nDayName0=Sun*");
+            Assert.Equal(new[] { "Jan*", "Sun*" }, new[] { clone.MonthNames[0], clone.DayNames[0] });
+            Assert.Equal(new TimeBatchConfiguration().Serialize(), original.Serialize());
         }
 
         [Fact]
