@@ -229,8 +229,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
     public bool ShowConfiguration(IWin32Window hwndParent) {
       using(AlarmDurationFunctionBlockConfiguration dlg = new AlarmDurationFunctionBlockConfiguration()) {
         dlg.AlarmNumber = _Data.AlarmNumber;
-        // States must be non-null here, because the state model is read before any check.
-        dlg.StateModelDefinition = States.StateModel;
+        // Without a connected state queue there is no state model, and the required states stay as
+        // they are.
+        dlg.StateModelDefinition = States != null ? States.StateModel : null;
         if(dlg.StateModelDefinition != null) {
           dlg.RequiredStateValues = _Data.RequiredStateValues;
         }
@@ -239,7 +240,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         if(dlg.ShowDialog(hwndParent) == DialogResult.OK) {
           _Data.AlarmNumber = dlg.AlarmNumber;
           // This copies the list so that the configuration does not share the dialog's list.
-          _Data.RequiredStateValues = new List<ulong>(dlg.RequiredStateValues);
+          if(dlg.StateModelDefinition != null) {
+            _Data.RequiredStateValues = new List<ulong>(dlg.RequiredStateValues);
+          }
           _Data.WithAlarmInstance = dlg.WithAlarmInstance;
           _Data.AlarmInstance = dlg.AlarmInstance;
           return true;

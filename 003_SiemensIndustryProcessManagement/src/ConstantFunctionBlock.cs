@@ -54,7 +54,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
         public bool ShowConfiguration(System.Windows.Forms.IWin32Window hwndParent)
         {
-            ConstantNumberConfigurationDlg dlg = new ConstantNumberConfigurationDlg();
+            using ConstantNumberConfigurationDlg dlg = new ConstantNumberConfigurationDlg();
 
             dlg.ConstantNumber = _ConstantNumber;
 
@@ -106,7 +106,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
         public bool ShowConfiguration(System.Windows.Forms.IWin32Window hwndParent)
         {
-            ConstantTextConfigurationDlg dlg = new ConstantTextConfigurationDlg();
+            using ConstantTextConfigurationDlg dlg = new ConstantTextConfigurationDlg();
 
             dlg.ConstantText = _ConstantText;
 

@@ -201,7 +201,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowRuntimeState(System.Windows.Forms.IWin32Window hwndParent)
         {
             bool hasChanged = false;
-            DurationCounterFunctionBlockRuntimeState f = new DurationCounterFunctionBlockRuntimeState();
+            using DurationCounterFunctionBlockRuntimeState f = new DurationCounterFunctionBlockRuntimeState();
 
             f.RuntimeState = _RuntimeState.Clone();
             // Only OK replaces the state; the return value tells the caller whether it changed.

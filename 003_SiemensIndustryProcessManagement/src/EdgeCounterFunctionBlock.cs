@@ -139,7 +139,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
             bool xOK = false;
-            EdgeCounterFunctionBlockConfiguration Dialog = new EdgeCounterFunctionBlockConfiguration();
+            using EdgeCounterFunctionBlockConfiguration Dialog = new EdgeCounterFunctionBlockConfiguration();
             // The dialog edits a copy, so cancelling leaves the active configuration unchanged.
             Dialog.Configuration = _Configuration.Clone();
             if (Dialog.ShowDialog(hwndParent) == DialogResult.OK)
@@ -231,7 +231,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
             bool xOK = false;
-            EdgeCounterFunctionBlockRuntimeState Dialog = new EdgeCounterFunctionBlockRuntimeState();
+            using EdgeCounterFunctionBlockRuntimeState Dialog = new EdgeCounterFunctionBlockRuntimeState();
             Dialog.RuntimeState = _RuntimeState.Clone();
             if (Dialog.ShowDialog(hwndParent) == DialogResult.OK)
             {

@@ -203,7 +203,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
             bool lChanged = false;
-            OverflowCounterFunctionBlockConfiguration lConfigurationDialog = new OverflowCounterFunctionBlockConfiguration();
+            using OverflowCounterFunctionBlockConfiguration lConfigurationDialog = new OverflowCounterFunctionBlockConfiguration();
             // The dialog edits a copy, so Cancel leaves the active configuration untouched. It is
             // only replaced on OK.
             lConfigurationDialog.Configuration = _Configuration.Clone();
@@ -244,7 +244,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
             bool lChanged = false;
-            OverflowCounterFunctionBlockRuntimeState lConfigurationDialog = new OverflowCounterFunctionBlockRuntimeState();
+            using OverflowCounterFunctionBlockRuntimeState lConfigurationDialog = new OverflowCounterFunctionBlockRuntimeState();
             lConfigurationDialog.RuntimeState = _RuntimeState.Clone();
             if (lConfigurationDialog.ShowDialog(hwndParent) == DialogResult.OK)
             {

@@ -74,14 +74,14 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 int resp = 0;
                 double rv = 0;
 
-                // Exponent notation is not among the allowed styles, so "1e3" parses only as far
-                // as "1".
+                // Exponent notation is allowed, so large and small values printed as "1E+16"
+                // parse again.
                 for (int p = 1; p <= part.Length - pos; p++)
                 {
                     String number = part.Substring(pos, p);
 
                     if (Double.TryParse(number, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite |
-                        NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands, ci, out rv))
+                        NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowThousands | NumberStyles.AllowExponent, ci, out rv))
                     {
                         dValue = rv;
 
@@ -100,7 +100,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             }
 
             /// <summary>
-            /// Same longest-prefix scan for hex digits; results are limited to Int32, so prefixes
+            /// Same longest-prefix scan for hex digits; results are limited to UInt32, so prefixes
             /// that overflow are rejected and the shorter one is kept.
             /// </summary>
             static bool ParseHex(string part, ref int pos, CultureInfo ci, ref double dValue)
@@ -108,13 +108,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 if (part.Length == 0) return false;
 
                 int resp = 0;
-                int rv = 0;
+                uint rv = 0;
 
                 for (int p = 1; p <= part.Length - pos; p++)
                 {
                     String number = part.Substring(pos, p);
 
-                    if (Int32.TryParse(number, NumberStyles.HexNumber, ci, out rv))
+                    if (UInt32.TryParse(number, NumberStyles.HexNumber, ci, out rv))
                     {
                         dValue = rv;
 
@@ -276,7 +276,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 if (bHex)
                 {
                     // Hex values print with the "0x" prefix, so Parse reads them as hex again.
-                    sb.Append( "0x" + ((int)dValue).ToString("x", ci) );
+                    sb.Append( "0x" + ((uint)dValue).ToString("x", ci) );
                 }
                 else
                 {

@@ -406,7 +406,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
-            SampleQueueFunctionBlockConfiguration dlg = new SampleQueueFunctionBlockConfiguration();
+            using SampleQueueFunctionBlockConfiguration dlg = new SampleQueueFunctionBlockConfiguration();
             // The dialog works on a copy, so Cancel leaves the active configuration unchanged.
             dlg.Configuration = _Configuration.Clone();
             if (dlg.ShowDialog(hwndParent) == DialogResult.OK)

@@ -177,7 +177,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 				return result;
 			}
 		}
-		private ConfigurationClass _Configuration = new ConfigurationClass();
+		private ConfigurationClass _Configuration = ConfigurationClass.Parse("");
 
 		[InputPin(InputType.Queue, TagUsage.Number)]
 		public InputQueue Input;

@@ -295,7 +295,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 		public bool ShowConfiguration(IWin32Window hwndParent)
 		{
 			bool result = false;
-			TimeCategorizerConfigurationDlg dlg = new TimeCategorizerConfigurationDlg();
+			using TimeCategorizerConfigurationDlg dlg = new TimeCategorizerConfigurationDlg();
 			dlg.Configuration = _Categories.ToString();
 			if (dlg.ShowDialog(hwndParent) == DialogResult.OK)
 			{

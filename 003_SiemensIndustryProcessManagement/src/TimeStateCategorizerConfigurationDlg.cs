@@ -131,9 +131,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             if (this.DialogResult == System.Windows.Forms.DialogResult.OK)
             {
                 int idx = 0;
-                // Built from scratch, so any setting not shown in the grid takes its default
+                // Built on the given configuration, so any setting not shown in the grid keeps its
                 // value.
-                TimeStateCategorizerFunctionBlock.ConfigurationClass config = new TimeStateCategorizerFunctionBlock.ConfigurationClass();
+                TimeStateCategorizerFunctionBlock.ConfigurationClass config = new TimeStateCategorizerFunctionBlock.ConfigurationClass(this.Configuration);
                 foreach (Row row in _Rows)
                 {
                     // Rows are written back by position, so the new ConfigurationClass must hold

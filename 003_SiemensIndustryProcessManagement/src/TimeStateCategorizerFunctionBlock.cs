@@ -267,7 +267,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			using (TimeStateCategorizerConfigurationDlg iDlg = new TimeStateCategorizerConfigurationDlg())
 			{
 				iDlg.Configuration = _Configuration.ToString();
-				iDlg.StateModelDefinition = Input.StateModel;
+				iDlg.StateModelDefinition = Input != null ? Input.StateModel : null;
 				if (iDlg.ShowDialog(hwndParent) == System.Windows.Forms.DialogResult.OK)
 				{
 					_Configuration.FromString(iDlg.Configuration);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -87,6 +88,41 @@ namespace FunctionBlocks.Tests
             Assert.Equal("dialog config = true", lines[1]);
             Assert.Contains("pin N disabled", lines);
             Assert.Contains("pin Sum enabled", lines);
+        }
+
+        [Fact]
+        public void StatisticsDialogIgnoresCopyKeysWithoutACurrentCell()
+        {
+            Exception error = null;
+            DialogDriver.Next(f =>
+            {
+                var grid = DialogDriver.Find<DataGridView>(f, "_DataGridView");
+                grid.CurrentCell = null;
+                try
+                {
+                    typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid,
+                        new object[] { new KeyEventArgs(Keys.Control | Keys.Down) });
+                }
+                catch (TargetInvocationException e)
+                {
+                    error = e.InnerException;
+                }
+                Ok(f);
+            });
+            var lines = ScenarioRunner.Run("block Statistics\ndialog config");
+            Assert.Null(error);
+            Assert.Equal("dialog config = true", lines[1]);
+        }
+
+        // Without a connected state input there is no state model: OK keeps the configured states.
+        [Theory]
+        [InlineData("\"Alarm Duration\"", "Version=1\\n7\\n1\\n4\\n0\\n\\n")]
+        [InlineData("\"Time Categorizer (States)\"", "Version=1\\n2\\n1\\n1\\n1\\n1\\n1\\n4")]
+        public void StateDialogsWithoutAStateInputKeepTheConfiguration(string block, string config)
+        {
+            DialogDriver.Next(Ok);
+            var lines = ScenarioRunner.Run("block " + block + "\nconfig " + config + "\nshow config\ndialog config");
+            Assert.Equal(new[] { "dialog config = true", lines[1] }, lines.Skip(2));
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace FunctionBlocks.Tests
         [Fact]
         public void StatisticsComputesEveryResultOverTheWindow()
         {
-            var lines = ScenarioRunner.Run("block Statistics\nconfig\nqueue Input 2026-01-01T08:00:00Z 2026-01-01T08:00:20Z\n" +
+            // A block that was never configured computes every result.
+            var lines = ScenarioRunner.Run("block Statistics\nqueue Input 2026-01-01T08:00:00Z 2026-01-01T08:00:20Z\n" +
                 Items(0, 4, 5, 2, 10, 6, 15, 1) + "execute");
             // The value on Start counts only for the Integral, whose border values are on by default.
             Assert.Equal(new[] { "N = 3", "Min = 1 @ 2026-01-01T08:00:15Z", "Max = 6 @ 2026-01-01T08:00:10Z", "Range = 5",
@@ -85,6 +86,7 @@ namespace FunctionBlocks.Tests
         [InlineData("<>5;7", 5, false)]
         [InlineData(">=0x1F", 31, true)]
         [InlineData("<0x1F", 31, false)]
+        [InlineData("0x80000000", 2147483648.0, true)]
         [InlineData("&0x6", 3, true)]
         [InlineData("=&0x6", 3, false)]
         [InlineData("=&0x6", 4, true)]

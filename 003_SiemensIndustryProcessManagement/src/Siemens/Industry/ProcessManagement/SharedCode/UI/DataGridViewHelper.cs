@@ -351,7 +351,9 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.UI
     /// <param name="e"> KeyEventArguments</param>
     private static void CopyCell(KeyEventArgs e, DataGridView dgView, int diffRow, int diffColumn, int diffValue, bool smart)
     {
-      // Requires a current cell; without one this throws.
+      // Without a current cell, such as in an empty grid, there is nothing to copy.
+      if (dgView.CurrentCell == null)
+        return;
       int row = dgView.CurrentCell.RowIndex;
       int col = dgView.CurrentCell.ColumnIndex;
 
