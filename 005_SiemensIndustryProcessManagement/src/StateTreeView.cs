@@ -32,7 +32,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
                 if (_StateModelDefinition != value)
                 {
                     _StateModelDefinition = value;
-                    if (IsHandleCreated) FillTree();
+                    if (IsHandleCreated)
+                    {
+                        FillTree();
+                        SetSelection();
+                    }
                 }
             }
         

@@ -54,6 +54,7 @@ namespace FunctionBlocks.Tests
             w.WriteString("a\\n\nb");
             w.WriteDateTime(time);
             w.WriteUInt64(ulong.MaxValue);
+            w.WriteInt64(long.MinValue);
             using (var r = new StateReader(w.ToString()))
             {
                 Assert.Equal(3, r.Version);
@@ -62,6 +63,7 @@ namespace FunctionBlocks.Tests
                 Assert.Equal("a\\n\nb", r.ReadString());
                 Assert.Equal(time, r.ReadDateTime());
                 Assert.Equal(ulong.MaxValue, r.ReadUInt64());
+                Assert.Equal(long.MinValue, r.ReadInt64());
             }
             Assert.Throws<ArgumentException>(() => new StateReader("State=1"));
         }
@@ -79,6 +81,10 @@ namespace FunctionBlocks.Tests
                 Assert.Equal(CheckState.Indeterminate, run.CheckState);
                 Assert.True(run.Nodes.Cast<TriStateTreeNode>().Single(n => n.Text == "Slow").Checked);
                 Assert.Equal(new ulong[] { 0x10003 }, tree.SelectedStateValues);
+                // A new model on the shown tree keeps the selection checked.
+                tree.StateModelDefinition = Model();
+                run = (TriStateTreeNode)tree.Nodes.Cast<TreeNode>().Single();
+                Assert.True(run.Nodes.Cast<TriStateTreeNode>().Single(n => n.Text == "Slow").Checked);
             }
         }
     }
