@@ -144,7 +144,7 @@ namespace SampleFunctionBlocks
         // the ShowRuntimeState is then called with the client window's handle.
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
-            Form frm = new Form();
+            using Form frm = new Form();
             frm.Text = "Runtime State";
             frm.MinimizeBox = false;
             frm.ShowInTaskbar = false;

@@ -258,7 +258,7 @@ namespace SampleFunctionBlocks
 
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
-            Form f = new Form();
+            using Form f = new Form();
             f.Text = "Runtime State";
             f.MinimizeBox = false;
             f.ShowInTaskbar = false;
@@ -373,7 +373,7 @@ namespace SampleFunctionBlocks
 
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
-            Form f = new Form();
+            using Form f = new Form();
             f.Text = "Runtime State";
             f.MinimizeBox = false;
             f.ShowInTaskbar = false;
@@ -493,7 +493,7 @@ namespace SampleFunctionBlocks
 
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
-            Form f = new Form();
+            using Form f = new Form();
             f.Text = "Runtime State";
             f.MinimizeBox = false;
             f.ShowInTaskbar = false;
@@ -586,7 +586,7 @@ namespace SampleFunctionBlocks
 
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
-            Form f = new Form();
+            using Form f = new Form();
             f.Text = "Enter a C# Format String";
             f.MinimizeBox = false;
             f.ShowInTaskbar = false;

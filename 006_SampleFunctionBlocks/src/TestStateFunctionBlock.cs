@@ -62,7 +62,7 @@ namespace SampleFunctionBlocks
         // When the ShowConfiguration returns, the new Configuration is requested by PMServer and becomes persistent
         public bool ShowConfiguration(IWin32Window hwndParent)
         {
-            Form frm = new Form();
+            using Form frm = new Form();
 
             TreeView tree = new TreeView();
             tree.Dock = DockStyle.Fill;

@@ -96,7 +96,7 @@ namespace SampleFunctionBlocks
             {
                 return false;
             }
-            Form frm = new Form();
+            using Form frm = new Form();
 
             StateTreeView tree = new StateTreeView();
             tree.Dock = DockStyle.Fill;
