@@ -29,9 +29,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
         public void WriteDouble(double n)
         {
             // The invariant culture keeps the decimal point independent of the server culture,
-            // e.g. 1.5 is written as "1.5" and not "1,5" under a German culture. "R" keeps every
+            // e.g. 1.5 is written as "1.5" and not "1,5" under a German culture. "G17" keeps every
             // digit, so ReadDouble gets the same value back.
-            _sb.AppendFormat(CultureInfo.InvariantCulture, "{0:R}", n);
+            _sb.AppendFormat(CultureInfo.InvariantCulture, "{0:G17}", n);
             _sb.AppendLine();
         }
 

@@ -120,7 +120,10 @@ namespace SampleFunctionBlocks
 
                 // Each value is weighted by the time until the next value's timestamp
                 // (sample-and-hold, not trapezoid). Example: 2 at t=0 s and 4 at t=10 s with End
-                // at 15 s gives 2*10 + 4*5 = 40.
+                // at 15 s gives 2*10 + 4*5 = 40. As with a single value, the first value holds from
+                // Input.Start.
+                if (Input.Values.Length > 0)
+                    result += Convert.ToDouble(Input.Values[0].Value) * Input.QueueTimeSpan(Input.Start, Input.Values[0].TimeStamp).TotalSeconds;
                 InputValue prevValue = null;
                 foreach (InputValue value in Input.Values)
                 {

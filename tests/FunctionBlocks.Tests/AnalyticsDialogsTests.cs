@@ -90,28 +90,32 @@ namespace FunctionBlocks.Tests
             Assert.Contains("pin Sum enabled", lines);
         }
 
+        // Ctrl+Down copies a cell down: not without a current cell, and not into Integral's read-only processing cell.
         [Fact]
-        public void StatisticsDialogIgnoresCopyKeysWithoutACurrentCell()
+        public void StatisticsDialogCopyKeysSkipAMissingOrReadOnlyCell()
         {
             Exception error = null;
             DialogDriver.Next(f =>
             {
                 var grid = DialogDriver.Find<DataGridView>(f, "_DataGridView");
+                Action ctrlDown = () => typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(grid, new object[] { new KeyEventArgs(Keys.Control | Keys.Down) });
                 grid.CurrentCell = null;
                 try
                 {
-                    typeof(DataGridView).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid,
-                        new object[] { new KeyEventArgs(Keys.Control | Keys.Down) });
+                    ctrlDown();
                 }
                 catch (TargetInvocationException e)
                 {
                     error = e.InnerException;
                 }
+                grid.CurrentCell = Cell(f, 0, 2);
+                ctrlDown();
                 Ok(f);
             });
-            var lines = ScenarioRunner.Run("block Statistics\ndialog config");
+            var lines = ScenarioRunner.Run("block Statistics\nshow config\ndialog config");
             Assert.Null(error);
-            Assert.Equal("dialog config = true", lines[1]);
+            Assert.Equal(new[] { "dialog config = true", lines[1] }, lines.Skip(2));
         }
 
         // Without a connected state input there is no state model: OK keeps the configured states.

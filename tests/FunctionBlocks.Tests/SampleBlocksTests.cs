@@ -42,6 +42,7 @@ namespace FunctionBlocks.Tests
         [Theory]
         [InlineData("Result = 40", "item 2026-01-01T08:00:00Z 2", "item 2026-01-01T08:00:10Z 4")] // 2*10 s + 4*5 s
         [InlineData("Result = 45", "item 2026-01-01T08:00:05Z 3")] // one value holds over the whole queue
+        [InlineData("Result = 45", "item 2026-01-01T08:00:05Z 3", "item 2026-01-01T08:00:10Z 3")] // the first from Start
         [InlineData("Result = 0")]
         public void IntegralSumsSampleAndHoldValueSeconds(string expected, params string[] items)
         {

@@ -385,6 +385,10 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.UI
         else
           success = false;
 
+        // A read-only target cell is not written.
+        if (dgView.Rows[row + diffRow].Cells[col + diffColumn].ReadOnly)
+          success = false;
+
         if (success)
         {
           // A null source value is copied as an empty string.
