@@ -185,9 +185,9 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             bool waitForCalculationsActive = false;
 
             // Starts the timeout clock the first time the computed batch differs from an active
-            // previous batch. Once MaxWaitSeconds have passed, it stops waiting for calculations
-            // and for the end trigger.
-            if( ! _RuntimeData.LastBatchInfo.Equals( currentBatchInfo ) && _Configuration.MaxWaitSeconds > 0 && _RuntimeData.LastBatchInfo.Active )
+            // previous batch, or from one still output after a naming change. Once MaxWaitSeconds
+            // have passed, it stops waiting for calculations and for the end trigger.
+            if( ! _RuntimeData.LastBatchInfo.Equals( currentBatchInfo ) && _Configuration.MaxWaitSeconds > 0 && ( _RuntimeData.LastBatchInfo.Active || _RuntimeData.OutputBatchActive ) )
             {
                 if( !_RuntimeData.BatchInfoChangeTime.HasValue ) _RuntimeData.BatchInfoChangeTime = DateTime.UtcNow;
 

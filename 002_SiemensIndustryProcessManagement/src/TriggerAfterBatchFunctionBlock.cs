@@ -87,7 +87,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             }
 
             // The reset only empties the trigger; a batch latched in this same cycle stays in Set
-            // and fires on the next cycle.
+            // and fires once TriggerState is back to 0.
             if (_RuntimeData.Trigger && snapshotRuns)
             {
                 // We had a trigger and we received a finish signal; reset all
@@ -116,10 +116,11 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                     _Tracer.WriteLine("Waiting for trigger finish message");
                 }
             }
-            else if (_RuntimeData.Set)
+            else if (_RuntimeData.Set && !snapshotRuns)
             {
                 // New trigger condition, set trigger pin and take
-                // trigger name
+                // trigger name. A TriggerState still set from the last snapshot would reset it at
+                // once, so the trigger waits for it to clear.
                 _RuntimeData.Trigger = true;
                 // Moving the name and clearing Set consumes the pending batch, so one batch fires
                 // at most once.

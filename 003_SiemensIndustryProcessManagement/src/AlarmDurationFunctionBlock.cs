@@ -92,19 +92,22 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         // Only Active and Inactive states change the result; an Inactive with no matching open
         // Active is ignored.
         if((number == 0 || alarm.Number == number) && (null == instance || instance == alarm.Instance)) {
+          // Station and number are part of the key, so different alarms with one instance text
+          // stay apart.
+          string key = alarm.StationId + "/" + alarm.Number + "/" + alarm.Instance;
           if(alarm.State == AlarmState.In) {
             // A repeated Active for an instance that is already open keeps the first timestamp, so
             // the range starts at the earliest activation.
-            if(!active.ContainsKey(alarm.Instance)) {
+            if(!active.ContainsKey(key)) {
               if(active.Count == 0) begin = alarm.TimeStamp;
-              active[alarm.Instance] = alarm;
+              active[key] = alarm;
             }
           }
           else 
-            if(alarm.State == AlarmState.Out && active.ContainsKey(alarm.Instance)) {
+            if(alarm.State == AlarmState.Out && active.ContainsKey(key)) {
               // Overlapping instances form one range: it opens with the first instance to activate
               // and closes only when the last active instance clears.
-              active.Remove(alarm.Instance);
+              active.Remove(key);
               if(active.Count == 0) {
                 yield return new TimeRange(begin, alarm.TimeStamp);
               }

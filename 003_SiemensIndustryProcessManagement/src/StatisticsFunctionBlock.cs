@@ -415,8 +415,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			return sum;
 		}
 		/// <summary>
-		/// Sample variance from running sums, divided by count-1. For 1, 2, 3: sum2x=14, sumx=6,
-		/// (14 - 36/3)/2 = 1. Fewer than two values gives null, so the fallback is used.
+		/// Sample variance from running sums of the values less the first one, divided by count-1;
+		/// the shift leaves the variance as it is but keeps large values such as 100000000.1 from
+		/// cancelling out. For 1, 2, 3: shifted 0, 1, 2, sum2x=5, sumx=3, (5 - 9/3)/2 = 1. Fewer
+		/// than two values gives null, so the fallback is used.
 		/// </summary>
 		private double? CalculateVariance(StatisticsFunctionBlock.CalculationConfiguration c)
 		{
@@ -425,10 +427,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			double sumx = 0;
 			double sum2x = 0;
 			int count = 0;
+			double shift = 0;
 
 			foreach (InputValue iv in Values(c))
 			{
 				double value = Convert.ToDouble(iv.Value);
+				if (count == 0) shift = value;
+				value -= shift;
 				sum2x += value*value;
 				sumx += value;
 				count++;

@@ -62,6 +62,15 @@ namespace FunctionBlocks.Tests
         }
 
         [Fact]
+        public void AlarmDurationKeepsDifferentAlarmsWithOneInstanceApart()
+        {
+            var lines = ScenarioRunner.Run("block \"Alarm Duration\"\n" + DurationConfig(0, null) + Hour +
+                "alarm " + At(0) + " 1 1 A In\nalarm " + At(10) + " 1 2 A In\nalarm " + At(20) + " 1 1 A Out\n" +
+                "alarm " + At(40) + " 1 2 A Out\nexecute");
+            Assert.Equal("ResultSeconds = 2400", Seconds(lines));
+        }
+
+        [Fact]
         public void AlarmFilterPassesOnlyAlarmsMatchingEveryCriterion()
         {
             var c = AlarmFilterFunctionBlock.ConfigurationClass.Load("");

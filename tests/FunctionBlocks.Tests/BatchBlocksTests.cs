@@ -72,6 +72,18 @@ namespace FunctionBlocks.Tests
             Assert.Equal(new[] { "Old", "Old", "\"\"", "Batch-" + DateTime.Now.ToString("yyyy-MM-dd") }, Out(lines, "BatchName"));
         }
 
+        // After a naming change the old batch is still output: the wait for its calculations ends at MaxWaitSeconds too.
+        [Fact]
+        public void TimeBatchNamingChangeStillEndsTheWaitAfterMaxWaitSeconds()
+        {
+            var today = DateTime.Now.Date.ToString("s");
+            var lines = Run(TimeBatch, "config Version=3\\nMaxWaitSeconds=1",
+                "runtime Version=4\\n0\\n\\nLocal\\n" + today + "\\nLocal\\n" + DateTime.Now.Date.AddDays(1).ToString("s") +
+                "\\nOld\\nOldJob\\n1\\n0\\n1\\n2020-01-01T00:00:00\\n",
+                "value State 2", "value CalculationTriggers 0", "execute");
+            Assert.Equal(new[] { "0" }, Out(lines, "BatchActive"));
+        }
+
         [Fact]
         public void TimeBatchRuntimeStateRoundTripKeepsTheBatchRunning()
         {
@@ -176,6 +188,16 @@ namespace FunctionBlocks.Tests
                 "value TriggerState true", "execute");
             Assert.Equal(new[] { "0", "1", "1", "0" }, Out(lines, "Trigger"));
             Assert.Equal(new[] { "\"\"", "B1", "B2", "\"\"" }, Out(lines, "TriggerBatchName"));
+        }
+
+        [Fact]
+        public void DynamicScheduleTriggerWaitsForTheLastAcknowledgmentToClear()
+        {
+            var lines = Run("block TriggerAfterBatchFunctionBlock", "value TriggerState false",
+                "schedule " + Hour + " true B1", "execute", "value TriggerState true", "execute",
+                "schedule " + Hour + " true B2", "execute", "execute", "value TriggerState false", "execute");
+            Assert.Equal(new[] { "1", "0", "0", "0", "1" }, Out(lines, "Trigger"));
+            Assert.Equal("B2", Out(lines, "TriggerBatchName").Last());
         }
     }
 }

@@ -32,6 +32,14 @@ namespace FunctionBlocks.Tests
         }
 
         [Fact]
+        public void StatisticsVarianceOfLargeCloseValues()
+        {
+            var lines = ScenarioRunner.Run("block Statistics\nqueue Input 2026-01-01T08:00:00Z 2026-01-01T08:00:20Z\n" +
+                Items(5, 100000000.1, 10, 100000000.2, 15, 100000000.3) + "execute");
+            Assert.Contains("Variance = 0.0100000002980232", lines);
+        }
+
+        [Fact]
         public void StatisticsSynthesisesBorderValuesFromTheValueInForce()
         {
             // Weighted average over both borders: 10 holds from before Start to 10 s, then 2 until End.
