@@ -451,12 +451,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDe
         /// </summary>
         public DateTime LimitToQueueRange(DateTime dt)
         {
-            DateTime dt2 = dt;
-            if (dt2 > End)
-                dt2 = End;
-            if (dt2 < Start)
-                dt2 = Start;
-            return dt2;
+            if (dt > End)
+                dt = End;
+            if (dt < Start)
+                dt = Start;
+            return dt;
         }
 
         /// <summary>
@@ -503,12 +502,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDe
         /// </summary>
         public DateTime LimitToQueueRange(DateTime dt)
         {
-            DateTime dt2 = dt;
-            if (dt2 > End)
-                dt2 = End;
-            if (dt2 < Start)
-                dt2 = Start;
-            return dt2;
+            if (dt > End)
+                dt = End;
+            if (dt < Start)
+                dt = Start;
+            return dt;
         }
 
         public TimeSpan QueueTimeSpan(DateTime d1, DateTime d2)
