@@ -183,31 +183,31 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDe
         {
             var sb = new StringBuilder();
             var s = StateValueStruct.FromStateValue(stateValue);
-            bool first = false;
-            // Once first is true, every later part is preceded by the separator.
+            bool partWritten = false;
+            // Once a part is written, every later part is preceded by the separator.
             if (s.P1 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.AppendFormat("{0:X4}", s.P1);
-                first = true;
+                partWritten = true;
             }
             if (s.P2 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.AppendFormat("{0:X4}", s.P2);
-                first = true;
+                partWritten = true;
             }
             if (s.P3 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.AppendFormat("{0:X4}", s.P3);
-                first = true;
+                partWritten = true;
             }
             if (s.StateId != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.AppendFormat("{0:X4}", s.StateId);
-                first = true;
+                partWritten = true;
             }
             return sb.ToString();
         }
@@ -229,30 +229,30 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockDe
         {
             var sb = new StringBuilder();
             var s = StateValueStruct.FromStateValue(stateValue);
-            bool first = false;
+            bool partWritten = false;
             if (s.P1 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.Append(GetStateName(s.P1));
-                first = true;
+                partWritten = true;
             }
             if (s.P2 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.Append(GetStateName(s.P2));
-                first = true;
+                partWritten = true;
             }
             if (s.P3 != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.Append(GetStateName(s.P3));
-                first = true;
+                partWritten = true;
             }
             if (s.StateId != 0)
             {
-                if (first) sb.Append(" / ");
+                if (partWritten) sb.Append(" / ");
                 sb.Append(GetStateName(s.StateId));
-                first = true;
+                partWritten = true;
             }
             return sb.ToString();
         }
