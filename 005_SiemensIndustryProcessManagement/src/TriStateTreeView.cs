@@ -144,13 +144,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
             switch (this._CheckState)
             {
                 case CheckState.Checked:
-                    this.StateImageIndex = 1;
+                    this.StateImageIndex = (int)TriStateTreeView.Icon.Checked;
                     break;
                 case CheckState.Indeterminate:
-                    this.StateImageIndex = 2;
+                    this.StateImageIndex = (int)TriStateTreeView.Icon.Mixed;
                     break;
                 case CheckState.Unchecked:
-                    this.StateImageIndex = 0;
+                    this.StateImageIndex = (int)TriStateTreeView.Icon.Unchecked;
                     break;
                 default:
                     // Any other value hides the state image.
