@@ -127,7 +127,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
 
         private void SetSelection()
         {
-            // Unchecking each top node also clears its whole subtree through PropageToChildren.
+            // Unchecking each top node also clears its whole subtree through PropagateToChildren.
             foreach (StateNode node in Nodes)
                 node.Checked = false;
             SetSelection(Nodes);

@@ -129,8 +129,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
                 if (checkState != this._CheckState)
                 {
                     this.SetCheckState(checkState);
-                    this.PropageToChildren();
-                    this.PropageToParents();
+                    this.PropagateToChildren();
+                    this.PropagateToParents();
                 }
             }
         } 
@@ -195,16 +195,16 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
                 this.SetCheckState(checkState);
         }
 
-        private void PropageToParents()
+        private void PropagateToParents()
         {
             TriStateTreeNode parent = this.Parent as TriStateTreeNode;
             if (parent != null)
             {
                 parent.DetermineState(false);
-                parent.PropageToParents();
+                parent.PropagateToParents();
             }
         }
-        private void PropageToChildren()
+        private void PropagateToChildren()
         {
             // A mixed state has no single value to copy down; it also marks where recursion stops.
             if (this._CheckState == CheckState.Indeterminate)
@@ -218,7 +218,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
                     // Children are set through SetCheckState, not Checked, so they do not each
                     // propagate back up to their parents.
                     node.SetCheckState(this._CheckState);
-                    node.PropageToChildren();
+                    node.PropagateToChildren();
                 }
             }
         } 
