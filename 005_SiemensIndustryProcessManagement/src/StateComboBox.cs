@@ -18,7 +18,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
         /// only calls UpdateSelection while it is zero.
         /// </summary>
         int _SuspendEvents;
-        bool _NameWithIdent;
+        bool _NameWithIndent;
 
         StateModelDefinition _StateModelDefinition;
         StateModelDefinitionState _SelectedState;
@@ -158,14 +158,14 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
             base.OnDropDown(e);
             // The open list shows names indented by level, while the closed box shows a path or a
             // plain name; RefreshItems makes the items re-read ToString.
-            _NameWithIdent = true;
+            _NameWithIndent = true;
             RefreshItems();
         }
 
         protected override void OnDropDownClosed(EventArgs e)
         {
             base.OnDropDownClosed(e);
-            _NameWithIdent = false;
+            _NameWithIndent = false;
             RefreshItems();
         }
 
@@ -201,8 +201,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
         private void UpdateSelection()
         {
             // The empty entry is not an Item, so selecting it gives a null state.
-            var i = SelectedItem as StateComboBox.Item;
-            var state = i != null ? i.State : null;
+            var item = SelectedItem as StateComboBox.Item;
+            var state = item != null ? item.State : null;
             if (_SelectedState != state)
             {
                 _SelectedState = state;
@@ -297,7 +297,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.FunctionBlockTo
             {
                 // Four spaces per level, taken from a 34-character string. For example, level 2
                 // gives 8 spaces before the name. Level 9 or more would overrun that string.
-                if (Parent._NameWithIdent)
+                if (Parent._NameWithIndent)
                     return "                                  ".Substring(0, Level * 4) + State.Name;
                 else if (Parent._NameWithPath)
                     return State.FormatStateName();
