@@ -185,7 +185,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
             try
             {
-                string sBatchName = PmqNameFormatter.Format(
+                string sJobName = PmqNameFormatter.Format(
                     DateTime.Now,
                     "Day-Shift",
                     _ShiftIntervalRadioButton.Checked,
@@ -193,7 +193,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                     CultureInfo.CurrentCulture,
                     GetDayNames(),
                     GetMonthNames());
-                _JobNameSampleTextBox.Text = sBatchName;
+                _JobNameSampleTextBox.Text = sJobName;
                 _JobNamePatternTextBox.BackColor = Color.Empty;
                 _ToolTip.SetToolTip(_JobNamePatternTextBox, "");
                 _JobNamePatternValid = true;
