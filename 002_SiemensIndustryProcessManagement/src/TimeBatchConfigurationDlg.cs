@@ -237,8 +237,8 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             string s = textBox.Text;
             string before = s.Substring(0, textBox.SelectionStart);
             string after = s.Substring(textBox.SelectionStart + textBox.SelectionLength);
-            string s2 = before + placeHolder + after;
-            textBox.Text = s2;
+            string newText = before + placeHolder + after;
+            textBox.Text = newText;
             textBox.Focus();
             textBox.Select(before.Length + placeHolder.Length, 0);
         }
