@@ -408,17 +408,17 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
                     DateTimeKind kind = (DateTimeKind)Enum.Parse( typeof(DateTimeKind), thisLine);
 
                     thisLine = sr.ReadLine();
-                    DateTime configurationTime = DateTime.Parse( thisLine, System.Globalization.CultureInfo.InvariantCulture );
-                    configurationTime = DateTime.SpecifyKind( configurationTime, kind );
-                    LastBatchInfo.Start = configurationTime;
+                    DateTime batchTime = DateTime.Parse( thisLine, System.Globalization.CultureInfo.InvariantCulture );
+                    batchTime = DateTime.SpecifyKind( batchTime, kind );
+                    LastBatchInfo.Start = batchTime;
 
                     thisLine = sr.ReadLine();
                     kind = (DateTimeKind)Enum.Parse( typeof( DateTimeKind ), thisLine );
 
                     thisLine = sr.ReadLine();
-                    configurationTime = DateTime.Parse( thisLine, System.Globalization.CultureInfo.InvariantCulture );
-                    configurationTime = DateTime.SpecifyKind( configurationTime, kind );
-                    LastBatchInfo.End = configurationTime;
+                    batchTime = DateTime.Parse( thisLine, System.Globalization.CultureInfo.InvariantCulture );
+                    batchTime = DateTime.SpecifyKind( batchTime, kind );
+                    LastBatchInfo.End = batchTime;
 
                     thisLine = sr.ReadLine();
                     OutputBatchName = thisLine;
