@@ -41,12 +41,12 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
         {
             // Both pins are required and must carry the ACTIVE tag-state flags, or the block
             // throws. EndTriggerState is optional; without it the end trigger reads as 0.
-            if (((int)InputBatchActive.TagState & (int)TagState.Ok) != (int)TagState.Ok)
+            if ((InputBatchActive.TagState & TagState.Ok) != TagState.Ok)
             {
                 throw new ArgumentException("Invalid TagState", "InputBatchActive");
             }
 
-            if (((int)State.TagState & (int)TagState.Ok) != (int)TagState.Ok)
+            if ((State.TagState & TagState.Ok) != TagState.Ok)
             {
                 throw new ArgumentException("Invalid TagState", "State");
             }
