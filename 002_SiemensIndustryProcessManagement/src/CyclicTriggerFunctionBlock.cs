@@ -54,7 +54,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             // Bit 0x02 of the status means execution is running. For example, status 3 gives true
             // and status 4 gives false. When it is off, the cycle resets to Start, which forces
             // Trigger to 0.
-            bool execution = (Convert.ToInt32(this.State.Value) & 0x02) == 0x02;
+            bool execution = (Convert.ToInt32(this.State.Value) & (int)BitQualityStatusValues.QualityQualityRequested) == (int)BitQualityStatusValues.QualityQualityRequested;
             if (!execution)
             {
                 _StateModel = StateModel.Start;

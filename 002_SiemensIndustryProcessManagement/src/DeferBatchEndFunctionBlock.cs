@@ -53,7 +53,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
             bool isBatchActive = Convert.ToBoolean(this.InputBatchActive.Value);
             // Bit 0x02 of the status is the quality system's own batch-running flag.
-            bool pmQualityBatchState = (Convert.ToInt32(State.Value) & 0x02) == 0x02;
+            bool pmQualityBatchState = (Convert.ToInt32(State.Value) & (int)BitQualityStatusValues.QualityQualityRequested) == (int)BitQualityStatusValues.QualityQualityRequested;
             bool isTriggerConnected = this.EndTriggerState != null;
             int endTriggerState = 0;
             if (this.EndTriggerState != null)

@@ -82,7 +82,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
             // Only bit 1 (value 2) of the status matters; e.g. 3 or 6 count as received, 1 or 4 do
             // not.
-            bool receivedState = (Convert.ToInt32(State.Value) & 2) == 2;
+            bool receivedState = (Convert.ToInt32(State.Value) & (int)BitQualityStatusValues.QualityQualityRequested) == (int)BitQualityStatusValues.QualityQualityRequested;
 
             // Clearing bit 1 is the only path back to Start, which drops Trigger.
             if (!receivedState)
