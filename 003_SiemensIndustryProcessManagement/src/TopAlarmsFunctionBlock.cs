@@ -64,8 +64,8 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         /// <summary>
         /// The slots stay null until the first Execute, so reading a pin before then gives null.
         /// </summary>
-        private OutputValue[] _AlarmNumbers = new OutputValue[10];
-        private OutputValue[] _AlarmCounts = new OutputValue[10];
+        private OutputValue[] _AlarmNumbers = new OutputValue[NumOutputs];
+        private OutputValue[] _AlarmCounts = new OutputValue[NumOutputs];
 
         public void Execute()
         {
