@@ -272,8 +272,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         {
             var begin = _Limit(d1, start, end);
             var end2 = _Limit(d2, start, end);
-            var difference = end2 - begin;
-            return difference;
+            return end2 - begin;
         }
 
         /// <summary>
