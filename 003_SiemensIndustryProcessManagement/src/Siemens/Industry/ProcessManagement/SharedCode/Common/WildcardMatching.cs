@@ -76,8 +76,6 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.Common
     /// <returns>True or false depending on if the pattern was matched</returns>
     public static bool Like(string text, string pattern, bool ignoreCase)
     {
-      bool isMatch = false;
-
       // Null or empty text, a null or empty pattern, and a lone "*" all count as a match without
       // building a regex.
       if (pattern == null || text == null || pattern.Length == 0 || text.Length == 0 || pattern.Equals("*"))
@@ -107,9 +105,7 @@ namespace Siemens.Industry.ProcessManagement.SharedCode.Common
       // Always multiline
       options |= RegexOptions.Multiline;
 
-      isMatch = Regex.IsMatch(text, regexPattern.ToString(), options);
-
-      return isMatch;
+      return Regex.IsMatch(text, regexPattern.ToString(), options);
     }
   }
 }
