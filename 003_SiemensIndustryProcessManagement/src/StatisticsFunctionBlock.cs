@@ -295,7 +295,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 					// length, not by the span covered by values. A window of zero or negative
 					// length falls back to DefaultValue.
 					double overallSeconds = (this.Input.End-this.Input.Start).TotalSeconds;
-					double? integralSeconds = CalculateIntergralOverSeconds(this._Configuration.AvgCalculation);
+					double? integralSeconds = CalculateIntegralOverSeconds(this._Configuration.AvgCalculation);
 					if ((integralSeconds != null) && (overallSeconds > 0.0))
 					{
 						avg = integralSeconds.Value / overallSeconds;
@@ -327,7 +327,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			//Integral
 			if (this._Configuration.IntegralCalculation.Enabled)
 			{
-				double? integralSeconds = CalculateIntergralOverSeconds(this._Configuration.IntegralCalculation);
+				double? integralSeconds = CalculateIntegralOverSeconds(this._Configuration.IntegralCalculation);
 				this.Integral = new OutputValue(integralSeconds.HasValue ? integralSeconds.Value : this._Configuration.IntegralCalculation.DefaultValue);
 			}
 
@@ -452,7 +452,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 		/// when no value is seen, so a window whose values all sum to zero still yields 0 rather
 		/// than the fallback.
 		/// </summary>
-		private double? CalculateIntergralOverSeconds(StatisticsFunctionBlock.CalculationConfiguration c)
+		private double? CalculateIntegralOverSeconds(StatisticsFunctionBlock.CalculationConfiguration c)
 		{
 			int count = 0;
 			double integral = 0;

@@ -394,18 +394,18 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             // Runs after DataSource is set because the grid rows only exist once binding has
             // happened.
-            foreach (DataGridViewRow rowITem in _DataGridView.Rows)
+            foreach (DataGridViewRow rowItem in _DataGridView.Rows)
             {
-                Row rowData = (Row) rowITem.DataBoundItem;
+                Row rowData = (Row) rowItem.DataBoundItem;
                 
                 if (rowData.CalculationTypes() != null)
                 {
-                    DataGridViewComboBoxCell cell = (DataGridViewComboBoxCell)rowITem.Cells[_CalculationTypeColumn.Index];
+                    DataGridViewComboBoxCell cell = (DataGridViewComboBoxCell)rowItem.Cells[_CalculationTypeColumn.Index];
                     // A clone keeps the column's ValueMember/DisplayMember and gets its own
                     // narrower list. Average thus offers only Unweighted and Weighted.
                     cell = (DataGridViewComboBoxCell)cell.Clone();
                     cell.DataSource = GetComboBoxItems(rowData.CalculationTypes());                    
-                    rowITem.Cells[_CalculationTypeColumn.Index] = cell;
+                    rowItem.Cells[_CalculationTypeColumn.Index] = cell;
                 }
             }
         }
