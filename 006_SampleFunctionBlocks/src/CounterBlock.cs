@@ -149,27 +149,27 @@ namespace SampleFunctionBlocks
             frm.MinimizeBox = false;
             frm.ShowInTaskbar = false;
 
-            TableLayoutPanel mock = new TableLayoutPanel();
-            mock.Dock = DockStyle.Fill;
-            mock.ColumnCount = 2;
-            mock.RowCount = 2;
-            frm.Controls.Add(mock);
+            TableLayoutPanel layout = new TableLayoutPanel();
+            layout.Dock = DockStyle.Fill;
+            layout.ColumnCount = 2;
+            layout.RowCount = 2;
+            frm.Controls.Add(layout);
 
             Label lblCounter = new Label();
             lblCounter.Text = "Counter:";
-            mock.Controls.Add(lblCounter, 0, 0);
+            layout.Controls.Add(lblCounter, 0, 0);
             TextBox txtCounter = new TextBox();
             // The text boxes use the current culture, unlike the persisted state, so a decimal
             // value round-trips only through the same UI culture.
             txtCounter.Text = _RuntimeStateData.Counter.ToString();
-            mock.Controls.Add(txtCounter, 1, 0);
+            layout.Controls.Add(txtCounter, 1, 0);
 
             Label lblLastValue = new Label();
             lblLastValue.Text = "Last Value:";
-            mock.Controls.Add(lblLastValue, 0, 1);
+            layout.Controls.Add(lblLastValue, 0, 1);
             TextBox txtLastValue = new TextBox();
             txtLastValue.Text = _RuntimeStateData.LastValue.ToString();
-            mock.Controls.Add(txtLastValue, 1, 1);
+            layout.Controls.Add(txtLastValue, 1, 1);
 
             // show it modal
             frm.ShowDialog(hwndParent);
