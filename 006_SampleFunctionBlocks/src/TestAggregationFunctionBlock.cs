@@ -100,7 +100,7 @@ VALUES
                     // reordering the Add calls shifts every value into the wrong column.
                     if (Name != null)
                     {
-                        cmd.Parameters[0].Value = ((Object)Name.Value).ToString();
+                        cmd.Parameters[0].Value = Name.Value.ToString();
                     }
                     // ScheduleData is only set through its setter; if it was never assigned,
                     // QueryBegin, QueryEnd and Final stay NULL in the row.
