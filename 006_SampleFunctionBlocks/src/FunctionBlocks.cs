@@ -110,10 +110,10 @@ namespace SampleFunctionBlocks
             double result = 0;
             // The first value is held for the whole span from Input.Start to Input.End, since no
             // earlier timestamp bounds it.
-            TimeSpan insertTime = Input.End - Input.Start;
+            TimeSpan queueSpan = Input.End - Input.Start;
             if (Input.Values.Length == 1)
             {
-                result = Convert.ToDouble(Input.Values[0].Value) * insertTime.TotalSeconds;
+                result = Convert.ToDouble(Input.Values[0].Value) * queueSpan.TotalSeconds;
             }
             else
             {
