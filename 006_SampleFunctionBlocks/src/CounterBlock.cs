@@ -37,7 +37,7 @@ namespace SampleFunctionBlocks
             // Only values whose TagState has bit 0 set are counted; a null input or any other
             // state leaves the counter and the last value unchanged, but Result is still written
             // below.
-            if ((Input != null) && (((int)Input.TagState & 0x1) == 1)) // Is it really a value and quality is good
+            if ((Input != null) && ((Input.TagState & TagState.Ok) == TagState.Ok)) // Is it really a value and quality is good
             {
                 double lValue = Convert.ToDouble(Input.Value);
                 // Counts rising edges only: 0 then 5 adds one, 5 then 7 adds nothing, and 7 then 0

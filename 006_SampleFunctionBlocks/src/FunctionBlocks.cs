@@ -67,7 +67,7 @@ namespace SampleFunctionBlocks
             {
                 // Bit 0 of TagState marks a value as usable; values without it are skipped and
                 // never become the minimum.
-                if (((int)iv.TagState & 1) == 1)
+                if ((iv.TagState & TagState.Ok) == TagState.Ok)
                 {
                     if ((min == null) || (Convert.ToDouble(min.Value) > Convert.ToDouble(iv.Value))) min = iv;
                 }
@@ -545,7 +545,7 @@ namespace SampleFunctionBlocks
                 // A value without bit 0 set in TagState is passed as null, which string.Format
                 // renders as an empty string, so placeholder positions stay aligned with the
                 // inputs.
-                if (((int)iv.TagState & 1) != 1)
+                if ((iv.TagState & TagState.Ok) != TagState.Ok)
                 {
                     values.Add(null);
                 }
