@@ -47,10 +47,10 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             }
             // A missing input counts as zero: Minuend 7 with no Subtrahend gives 7, and no Minuend
             // with Subtrahend 3 gives -3.
-            double number = Minuend != null ? Convert.ToDouble(Minuend.Value) : (Convert.ToDouble(0));
-            double divisor = Subtrahend != null ? Convert.ToDouble(Subtrahend.Value) : (Convert.ToDouble(0));
-            double remainder = number - divisor;
-            Difference = new OutputValue(remainder);
+            double minuend = Minuend != null ? Convert.ToDouble(Minuend.Value) : (Convert.ToDouble(0));
+            double subtrahend = Subtrahend != null ? Convert.ToDouble(Subtrahend.Value) : (Convert.ToDouble(0));
+            double difference = minuend - subtrahend;
+            Difference = new OutputValue(difference);
         }
 
         public Icon Icon => Resources.Subtract;
