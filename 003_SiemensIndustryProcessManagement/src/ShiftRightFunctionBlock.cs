@@ -54,15 +54,15 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         /// </summary>
         private UInt32 GetUInt32(object value)
         {
-            Int64 tmp = Convert.ToInt64(value);
-            if (tmp >= 0)
+            Int64 longValue = Convert.ToInt64(value);
+            if (longValue >= 0)
             {
-                return (UInt32)tmp;
+                return (UInt32)longValue;
             }
             else
             {
-                Int32 tmp2 = (Int32)tmp;
-                return (UInt32)tmp2;
+                Int32 intValue = (Int32)longValue;
+                return (UInt32)intValue;
             }
         }
 
