@@ -38,17 +38,17 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                     return;
             }
 
-            bool temp = true;
+            bool result = true;
             for (int i = 0; i < Operand.Length; i++) {
                 // Every operand must carry the Valid bit; any other state throws instead of being
                 // ignored.
                 if ((Operand[i].TagState & TagState.Ok) != TagState.Ok) {
                     throw new ArgumentException("Tag State Invalid", "Operand");
                 }
-                temp = temp & Convert.ToBoolean(Operand[i].Value);
+                result = result & Convert.ToBoolean(Operand[i].Value);
             }
 
-            Result = new OutputValue(temp);
+            Result = new OutputValue(result);
         }
 
 

@@ -38,17 +38,17 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             // This starts with all 32 bits set, the identity for AND, so an empty operand array
             // gives 0xFFFFFFFF.
-            UInt32 temp = 0xFFFFFFFF;
+            UInt32 result = 0xFFFFFFFF;
             for (int i = 0; i < Operand.Length; i++) {
                 if ((Operand[i].TagState & TagState.Ok) != TagState.Ok) {
                     throw new ArgumentException("Tag State Invalid", "Operand");
                 }
                 // The value is read as Int64 and cast to UInt32, which keeps the low 32 bits. For
                 // example, 0x1_0000_00FF becomes 0xFF.
-                temp = temp & (UInt32)(Convert.ToInt64(Operand[i].Value));
+                result = result & (UInt32)(Convert.ToInt64(Operand[i].Value));
             }
 
-            Result = new OutputValue(temp);
+            Result = new OutputValue(result);
         }
 
 
