@@ -50,25 +50,25 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             {
                 using (StringReader readerRuntimeState = new StringReader(source))
                 {
-                    string headerLine = readerRuntimeState.ReadLine();
+                    string line = readerRuntimeState.ReadLine();
 
                     // Only version 1 is accepted, so any change to the line layout needs a new
                     // header and a matching branch here.
-                    if (headerLine != "Version=1")
+                    if (line != "Version=1")
                     {
                         throw new FormatException("The Runtime State's version is not supported");
                     }
 
-                    headerLine = readerRuntimeState.ReadLine();
-                    this.CounterSeconds = UInt32.Parse(headerLine, CultureInfo.InvariantCulture);
+                    line = readerRuntimeState.ReadLine();
+                    this.CounterSeconds = UInt32.Parse(line, CultureInfo.InvariantCulture);
 
-                    headerLine = readerRuntimeState.ReadLine();
-                    this.LastValue = Boolean.Parse(headerLine);
+                    line = readerRuntimeState.ReadLine();
+                    this.LastValue = Boolean.Parse(line);
 
-                    headerLine = readerRuntimeState.ReadLine();
+                    line = readerRuntimeState.ReadLine();
                     // AdjustToUniversal keeps the time stamp in UTC so it can be subtracted from
                     // DateTime.UtcNow in Execute.
-                    this.LastValueTimeStamp = DateTime.Parse(headerLine, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+                    this.LastValueTimeStamp = DateTime.Parse(line, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
                 }
             }
 
