@@ -38,11 +38,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             {
                 using (StringReader lReader = new StringReader(source))
                 {
-                    string lVersion = lReader.ReadLine();
-                    if (lVersion != "Version=1")
+                    string lLine = lReader.ReadLine();
+                    if (lLine != "Version=1")
                         throw new FormatException("The Configuration's version is not supported");
-                    lVersion = lReader.ReadLine();
-                    OverflowValue = Int32.Parse(lVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    lLine = lReader.ReadLine();
+                    OverflowValue = Int32.Parse(lLine, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -78,13 +78,13 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             {
                 using (StringReader lReader = new StringReader(source))
                 {
-                    string lVersion = lReader.ReadLine();
-                    if (lVersion != "Version=1")
+                    string lLine = lReader.ReadLine();
+                    if (lLine != "Version=1")
                         throw new FormatException("The Runtime State's version is not supported");
-                    lVersion = lReader.ReadLine();
-                    Counter = Int32.Parse(lVersion, System.Globalization.CultureInfo.InvariantCulture);
-                    lVersion = lReader.ReadLine();
-                    LastValue = Int32.Parse(lVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    lLine = lReader.ReadLine();
+                    Counter = Int32.Parse(lLine, System.Globalization.CultureInfo.InvariantCulture);
+                    lLine = lReader.ReadLine();
+                    LastValue = Int32.Parse(lLine, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
