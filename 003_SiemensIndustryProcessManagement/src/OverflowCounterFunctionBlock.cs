@@ -244,11 +244,11 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
         public bool ShowRuntimeState(IWin32Window hwndParent)
         {
             bool lChanged = false;
-            using OverflowCounterFunctionBlockRuntimeState lConfigurationDialog = new OverflowCounterFunctionBlockRuntimeState();
-            lConfigurationDialog.RuntimeState = _RuntimeState.Clone();
-            if (lConfigurationDialog.ShowDialog(hwndParent) == DialogResult.OK)
+            using OverflowCounterFunctionBlockRuntimeState lRuntimeStateDialog = new OverflowCounterFunctionBlockRuntimeState();
+            lRuntimeStateDialog.RuntimeState = _RuntimeState.Clone();
+            if (lRuntimeStateDialog.ShowDialog(hwndParent) == DialogResult.OK)
             {
-                _RuntimeState = lConfigurationDialog.RuntimeState;
+                _RuntimeState = lRuntimeStateDialog.RuntimeState;
                 lChanged = true;
             }
             return lChanged;
