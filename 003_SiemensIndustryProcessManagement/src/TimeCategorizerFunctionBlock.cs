@@ -90,12 +90,12 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 					// remaining ones stay unused after Reset.
 					for (int i = 0; i < Math.Min(_Categories.Length, vals.Length); i++)
 					{
-						string[] isOneValueRange = vals[i].Split('|');
+						string[] fields = vals[i].Split('|');
 						// Any first field other than exactly "on" leaves the category unused.
-						_Categories[i].Used = isOneValueRange[0] == "on";
+						_Categories[i].Used = fields[0] == "on";
 						// Bounds are parsed with invariant culture, so '.' is the decimal
 						// separator whatever the machine's locale.
-						_Categories[i].RangeParser.Items.Add(new RangeParser.Range(double.Parse(isOneValueRange[1], NumberFormatInfo.InvariantInfo), false, RangeParser.Operation.Range, double.Parse(isOneValueRange[2], NumberFormatInfo.InvariantInfo), false));
+						_Categories[i].RangeParser.Items.Add(new RangeParser.Range(double.Parse(fields[1], NumberFormatInfo.InvariantInfo), false, RangeParser.Operation.Range, double.Parse(fields[2], NumberFormatInfo.InvariantInfo), false));
 					}
 				}
 				else
