@@ -231,8 +231,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 {
                     // Display and parsing both use the current culture, so the text round-trips
                     // within one culture.
-                    var result = this.RangeParser.ToString(CultureInfo.CurrentCulture);
-                    return result;
+                    return this.RangeParser.ToString(CultureInfo.CurrentCulture);
                 }
                 set
                 {
