@@ -22,7 +22,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 		
 		public class ConfigurationClass
 		{
-			private Category[] _Categories = new Category[5];
+			private Category[] _Categories = new Category[NumOutputs];
 			
 			public ConfigurationClass()
 			{
@@ -60,7 +60,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 					iState.WriteInt32(i1.StateValues.Count);
 					foreach(UInt64 i2 in i1.StateValues)
 					{
-						iState.WriteUInt64((UInt64)(i2));
+						iState.WriteUInt64(i2);
 					}
 				}
 				return iState.ToString();
