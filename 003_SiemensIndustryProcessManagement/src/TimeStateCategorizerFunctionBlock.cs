@@ -52,18 +52,18 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 			{
 				// The layout is the group count, then for each group its Used flag, its value
 				// count and the values; FromString reads the same order and must change with it.
-				StateWriter iState = new StateWriter(1);
-				iState.WriteInt32(_Categories.Length);
-				foreach(Category i1 in _Categories)
+				StateWriter iWriter = new StateWriter(1);
+				iWriter.WriteInt32(_Categories.Length);
+				foreach(Category iCategory in _Categories)
 				{
-					iState.WriteBool(i1.Used);
-					iState.WriteInt32(i1.StateValues.Count);
-					foreach(UInt64 i2 in i1.StateValues)
+					iWriter.WriteBool(iCategory.Used);
+					iWriter.WriteInt32(iCategory.StateValues.Count);
+					foreach(UInt64 iStateValue in iCategory.StateValues)
 					{
-						iState.WriteUInt64(i2);
+						iWriter.WriteUInt64(iStateValue);
 					}
 				}
-				return iState.ToString();
+				return iWriter.ToString();
 			}
 			
 			public void FromString(string txt)
@@ -73,18 +73,18 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 				Reset();
 				if (!String.IsNullOrEmpty(txt))
 				{
-					StateReader iState = new StateReader(txt);
-					int iNum1 = iState.ReadInt32();
+					StateReader iReader = new StateReader(txt);
+					int iCategoryCount = iReader.ReadInt32();
 					// Only as many groups as the stored count and the array both allow are read;
 					// extra groups in the text are not consumed, and missing ones stay unused and
 					// empty after Reset.
-					for (int i1 = 0; i1 < Math.Min(_Categories.Length, iNum1); i1++)
+					for (int i1 = 0; i1 < Math.Min(_Categories.Length, iCategoryCount); i1++)
 					{
-						_Categories[i1].Used = iState.ReadBool();
-						int iNum2 = iState.ReadInt32();
-						for (int i2 = 0; i2 < iNum2; i2++)
+						_Categories[i1].Used = iReader.ReadBool();
+						int iStateValueCount = iReader.ReadInt32();
+						for (int i2 = 0; i2 < iStateValueCount; i2++)
 						{
-							_Categories[i1].StateValues.Add(iState.ReadUInt64());
+							_Categories[i1].StateValues.Add(iReader.ReadUInt64());
 						}
 
 					}
@@ -103,9 +103,9 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 				{
 					if (_Categories[i1].Used)
 					{
-						foreach(UInt64 l in _Categories[i1].StateValues)
+						foreach(UInt64 iStateValue in _Categories[i1].StateValues)
 						{
-							if (stateModelDefinition.IsStateValueActive(v.Value, l))
+							if (stateModelDefinition.IsStateValueActive(v.Value, iStateValue))
 							{
 								iCat = i1;
 								break;
