@@ -199,15 +199,15 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 						i1End = Input.Values[i1 + 1].TimeStamp;
 						i1Value = Input.Values[i1];
 					}
-					TimeSpan i2Span = Input.QueueTimeSpan(i1Start, i1End);
+					TimeSpan iSpan = Input.QueueTimeSpan(i1Start, i1End);
 
-					int iC1 = _Configuration.CategoryIndex(Input.StateModel, i1Value);
+					int iCat = _Configuration.CategoryIndex(Input.StateModel, i1Value);
 
-					iTotal += i2Span;
+					iTotal += iSpan;
 					// A span is added to Total and to exactly one of Other or a group, so the
 					// group outputs plus Other add up to Total.
-					if (iC1 < 0) iOther += i2Span;
-					else iDurations[iC1] += i2Span;
+					if (iCat < 0) iOther += iSpan;
+					else iDurations[iCat] += iSpan;
 				}
 			}
 
