@@ -39,7 +39,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
 
         public void Execute()
         {
-            // Both pins are required and must carry the ACTIVE tag-state flags, or the block
+            // Both pins are required and must carry the Ok tag-state flag, or the block
             // throws. EndTriggerState is optional; without it the end trigger reads as 0.
             if ((InputBatchActive.TagState & TagState.Ok) != TagState.Ok)
             {

@@ -75,7 +75,7 @@ namespace Siemens.Industry.ProcessManagement.PMQuality.FunctionBlocks
             if (State == null)
                 throw new ArgumentException("The State Pin must be connected!", "State");
 
-            // Tag quality must include every GOOD bit; otherwise the block throws instead of
+            // Tag quality must include the Ok bit; otherwise the block throws instead of
             // acting on a questionable status.
             if( (State.TagState & TagState.Ok ) != TagState.Ok)
                 throw new ArgumentException("Invalid TagState", "State");
