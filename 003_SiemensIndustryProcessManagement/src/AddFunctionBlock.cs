@@ -29,7 +29,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
       double sum = 0;
       foreach (InputValue value in Summand)
       {
-        // Every tag needs the Valid flag. One invalid tag fails the whole sum.
+        // Every tag needs the Ok flag. One invalid tag fails the whole sum.
         if ((value.TagState & TagState.Ok) != TagState.Ok)
         {
           throw new ArgumentException("Tag State Invalid", "Summand");

@@ -40,7 +40,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
             bool result = true;
             for (int i = 0; i < Operand.Length; i++) {
-                // Every operand must carry the Valid bit; any other state throws instead of being
+                // Every operand must carry the Ok bit; any other state throws instead of being
                 // ignored.
                 if ((Operand[i].TagState & TagState.Ok) != TagState.Ok) {
                     throw new ArgumentException("Tag State Invalid", "Operand");

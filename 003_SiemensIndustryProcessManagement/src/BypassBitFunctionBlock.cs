@@ -42,7 +42,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 return;
 
 
-            // A value without the Valid state bit throws instead of being passed on.
+            // A value without the Ok state bit throws instead of being passed on.
             if ((Input.TagState & TagState.Ok) != TagState.Ok) {
                 throw new ArgumentException("Tag State Invalid", "Input");
 

@@ -66,7 +66,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
 
         /// <summary>
         /// Returns without writing any output while a connected input has no value. Value is
-        /// required and needs the S tag state bit. A connected limit without that bit throws.
+        /// required and needs the Ok tag state bit. A connected limit without that bit throws.
         /// </summary>
         public void Execute()
         {

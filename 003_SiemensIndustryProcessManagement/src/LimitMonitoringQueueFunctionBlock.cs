@@ -86,7 +86,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
                 return;
 
             Double? lLimit = null;
-            // A connected limit with a tag state lacking the Valid bit aborts execution with an
+            // A connected limit with a tag state lacking the Ok bit aborts execution with an
             // exception rather than evaluating against a doubtful limit.
             if( LimitL != null)
             {

@@ -36,7 +36,7 @@ namespace Siemens.Industry.ProcessManagement.PMServer.Evaluation.DefaultFunction
             // output is left at 0 rather than at the result of an earlier run.
             Difference = new OutputValue(0);
 
-            // Every bit of AllowValue must be set; a partial match is rejected.
+            // The Ok bit of TagState must be set; a state without it is rejected.
             if (Minuend != null && (Minuend.TagState & TagState.Ok) != TagState.Ok)
             {
                 throw new ArgumentException("Tag State Invalid", "Minuend");
